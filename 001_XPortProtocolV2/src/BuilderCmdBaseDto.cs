@@ -1,0 +1,9 @@
+namespace XPortProtocolV2
+{
+    public class BuilderCmdBaseDto
+    {
+        public CommandIdEnum Command { get; set; }
+
+        
+    }
+}

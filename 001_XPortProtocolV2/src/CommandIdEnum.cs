@@ -1,0 +1,30 @@
+namespace XPortProtocolV2 {
+    public enum CommandIdEnum : byte {
+        SystemMessageInterfaceVersion = 1,
+        Ack = 6,
+        Nack = 21,
+        WriteTemperature = 100,
+        WriteSystemTime = 101,
+        WriteStatus = 102,
+        WriteTimer1 = 103,
+        WritePassword = 104,
+        WriteConfiguration = 105,
+        WriteTimer2 = 106,
+        WriteDownloadControl = 107,
+        WriteService = 110,
+        WriteInterfaceInfo = 111,
+        ReadTemperature = 200,
+        ReadSystemTime = 201,
+        ReadStatus = 202,
+        ReadTimer1 = 203,
+        ReadPassword = 204,
+        ReadConfiguration = 205,
+        ReadTimer2 = 206,
+        ReadModules = 207,
+        ReadDownloadInfo = 208,
+        DownloadLogData = 209,
+        ReadService = 210,
+        ReadInterfaceInfo = 211,
+        ReadSensorLabel = 213
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using XPortProtocolV2.Cmd1XX;
+using XPortProtocolV2.Extensions;
+
+
+namespace XPortProtocolV2
+{
+    public class FrameBuilder:IFrameBuilder
+    {
+        public byte[] Encode(BuilderCmdBaseDto dto)
+        {
+            var iBuilder = new Builder();
+            return iBuilder.Build(dto);
+
+        }
+    }
+
+    public class BuilderBase
+    {
+        protected byte[] EncodeFixedLengthString(string password, byte len)
+        {
+            byte[] arr;
+            try
+            {
+                arr = password.EncodeString(len);
+            }
+            catch (Exception)
+            {
+                arr = "******************************************".EncodeString(len);
+            }
+            return arr;
+        }        
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+
+namespace XPortProtocolV2
+{
+    public class FrameParser:IFrameParser
+    {
+        IParse _parser;
+        public Dictionary<ProtocolPropertyNameEnum, string> Decode(byte protocolVersion, byte cmd, byte[] arr)
+        {
+            if(cmd > 99)
+            {
+                _parser = new Parser();
+                return _parser.Parse(protocolVersion, cmd, arr);
+            }
+            else 
+            {
+                var result = new Dictionary<ProtocolPropertyNameEnum, string>();
+                
+                if (cmd == 6)
+                {
+                    result.Add(ProtocolPropertyNameEnum.Ack, "ack");
+                }
+                else if (cmd == 21)
+                {
+                    result.Add(ProtocolPropertyNameEnum.Nack, "nack");
+                }
+                return result;
+            }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace XPortProtocolV2 {
+    interface IBuilder {
+        byte[] Build(BuilderCmdBaseDto dto);
+    }
+}

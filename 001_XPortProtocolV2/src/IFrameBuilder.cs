@@ -1,0 +1,5 @@
+namespace XPortProtocolV2 {
+    public interface IFrameBuilder {
+        byte[] Encode(BuilderCmdBaseDto dto);
+    }
+}

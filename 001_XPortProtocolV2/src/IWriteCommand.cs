@@ -1,0 +1,5 @@
+namespace XPortProtocolV2 {
+    public interface IWriteCommand {
+        byte[] Build(BuilderCmdBaseDto dto);
+    }
+}

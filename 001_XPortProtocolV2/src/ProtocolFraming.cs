@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace XPortProtocolV2
+{
+    public class ProtocolFraming
+    {
+        const byte START_OF_FRAME = 0x02;
+        const byte END_OF_FRAME = 0x03;
+
+        List<byte> _buffer;
+        int AdditionalProtocolBytes
+        {
+            get { return 5; }
+        }
+
+        public ProtocolFraming()
+        {
+            _buffer = new List<byte>();
+        }
+
+        public byte[] Encode(byte command, byte[] data)
+        {
+            var ret = new List<byte>()
+            {
+                {0x02},
+                {command},
+                {(byte) data.Length}
+            };
+
+            ret.AddRange(data);
+            var checkSum = (byte)(command + data.Length);
+            for (var i = 0; i < data.Length; i++)
+                checkSum += data[i];
+
+            ret.Add(checkSum);
+            ret.Add(0x03);
+            return ret.ToArray();
+        }
+        private byte[] _stream;
+        private int _idx;
+
+        public void SetStream(byte[] stream)
+        {
+            _stream = stream;
+        }
+        public byte Next()
+        {
+            return _stream[_idx++];
+        }
+
+        public bool DecodeStream(out List<byte[]> result)
+        {
+            result = new List<byte[]>();
+            do
+            {
+                var peekByte = Next();
+                if (peekByte == START_OF_FRAME)
+                {
+                    var cmd = Next();
+                    var len = Next();
+
+                    var apl = new List<byte>();
+                    for (var i = 0; i < len; i++)
+                    {
+                        apl.Add(Next());
+                    }
+                    var checksum = Next();
+
+                    byte sum = 0;
+                    sum += cmd;
+                    sum += len;
+                    for (var i = 0; i < len; i++)
+                    {
+                        sum += apl[i];
+                    }
+
+                    if (sum != checksum)
+                    {
+                        // checkSum error
+                        return false;
+                    }
+
+                    var end = Next();
+                    if (end == END_OF_FRAME)
+                    {
+                        result.Add(apl.ToArray());
+                    }
+                }
+
+            } while (_idx != _stream.Length);
+
+            var result2 = new List<byte[]>();
+            foreach (var x in result)
+            {
+                result2.Add(x.Skip(1).ToArray());
+            }
+            result = result2;
+
+            return true;
+        }
+
+
+        public bool Decode(byte[] frameBytes, out byte cmd, out byte[] apl)
+        {
+            cmd = 255;
+            apl = new byte[] { };
+
+            _buffer.AddRange(frameBytes);
+
+            //Vent til der ER 5 bytes i bufferen
+            if (_buffer.Count >= 5)
+            {
+                //Whiles the stream short, or doesent start with 0x02, remove first byte
+                while (_buffer.Count >= 5 && _buffer[0] != 0x02)
+                {
+                    _buffer.RemoveAt(0);
+                    if (_buffer.Count < 5) return false;
+                }
+
+                if (_buffer[0] != 0x02)
+                    return false;
+
+                byte aplLen = _buffer[0x02];
+
+                if (_buffer.Count < (aplLen + AdditionalProtocolBytes)) return false;
+
+                if (_buffer[aplLen + 4] != END_OF_FRAME) return false;
+                byte checkSum = _buffer[aplLen + 3];
+
+                byte calculatedCheckSum = 0;
+                for (var i = 1; i <= (aplLen + 2); i++)
+                    calculatedCheckSum += _buffer[i];
+
+                if (calculatedCheckSum != checkSum)
+                    return false;
+
+            }
+
+            if (_buffer.Count >= 5)
+            {
+                cmd = _buffer[0x01];
+                byte aplLen = _buffer[0x02];
+
+                apl = _buffer.GetRange(0x03, aplLen).ToArray();
+
+                _buffer.RemoveRange(0, aplLen + AdditionalProtocolBytes);
+
+                return true;
+            }
+
+            return false;
+        }
+
+    }
+}

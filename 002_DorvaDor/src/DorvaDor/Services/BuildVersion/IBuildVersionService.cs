@@ -1,0 +1,8 @@
+namespace DorvaDor.Services.BuildVersion
+{
+    public interface IBuildVersionService
+    {
+        string Get();
+
+    }
+}

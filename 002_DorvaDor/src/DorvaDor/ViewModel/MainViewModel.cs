@@ -1,0 +1,11 @@
+using GalaSoft.MvvmLight;
+
+namespace DorvaDor.ViewModel
+{
+    public class MainViewModel : ViewModelBase
+    {
+        public MainViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DorvaDor.ViewModels
+{
+    public class BlankViewModel
+    {
+        public BlankViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using DorvaDor.Services.Session;
+using Prism.Mvvm;
+using Prism.Regions;
+using Shared;
+using XPortProtocolV2;
+
+namespace DorvaDor.ViewModels
+{
+    public class ModuleViewModel : BindableBase, INavigationAware
+    {
+        private string _controllerType;
+        public string ControllerType
+        {
+            get { return _controllerType; }
+            set { SetProperty(ref _controllerType, value); }
+        }
+
+        private string _controllerVersion;
+        public string ControllerVersion
+        {
+            get { return _controllerVersion; }
+            set { SetProperty(ref _controllerVersion, value); }
+        }
+
+        private string _controllerServices;
+        public string ControllerServices
+        {
+            get { return _controllerServices; }
+            set { SetProperty(ref _controllerServices, value); }
+        }
+
+        private string _controllerBase;
+        public string ControllerBase
+        {
+            get { return _controllerBase; }
+            set { SetProperty(ref _controllerBase, value); }
+        }
+
+        private string _controllerProtocolControllerDisplay;
+        public string ControllerProtocolControllerDisplay
+        {
+            get { return _controllerProtocolControllerDisplay; }
+            set { SetProperty(ref _controllerProtocolControllerDisplay, value); }
+        }
+
+        private string _controllerProtocolControllerXport;
+        public string ControllerProtocolControllerXport
+        {
+            get { return _controllerProtocolControllerXport; }
+            set { SetProperty(ref _controllerProtocolControllerXport, value); }
+        }
+
+        private string _displayType;
+        public string DisplayType
+        {
+            get { return _displayType; }
+            set { SetProperty(ref _displayType, value); }
+        }
+
+        private string _displayVersion;
+        public string DisplayVersion
+        {
+            get { return _displayVersion; }
+            set { SetProperty(ref _displayVersion, value); }
+        }
+
+        private string _displayServices;
+        public string DisplayServices
+        {
+            get { return _displayServices; }
+            set { SetProperty(ref _displayServices, value); }
+        }
+
+        private string _displayProtocol;
+        public string DisplayProtocol
+        {
+            get { return _displayProtocol; }
+            set { SetProperty(ref _displayProtocol, value); }
+        }
+
+        private string _sensorType;
+        public string SensorType
+        {
+            get { return _sensorType; }
+            set { SetProperty(ref _sensorType, value); }
+        }
+
+        private string _sensorVersion;
+        public string SensorVersion
+        {
+            get { return _sensorVersion; }
+            set { SetProperty(ref _sensorVersion, value); }
+        }
+
+        private string _sensorRevision;
+        public string SensorRevision
+        {
+            get { return _sensorRevision; }
+            set { SetProperty(ref _sensorRevision, value); }
+        }
+
+        private string _sensorServices;
+        public string SensorServices
+        {
+            get { return _sensorServices; }
+            set { SetProperty(ref _sensorServices, value); }
+        }
+
+        private readonly SharedComFunc _sharedComFunc;
+        private readonly ISessionService _sessionService;
+
+        public ModuleViewModel(IOnDeviceSocket onDeviceSocket, ISessionService sessionService)
+        {
+            _sessionService = sessionService;
+            _sharedComFunc = new SharedComFunc(onDeviceSocket);
+        }
+
+        public void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            var interfaceVerison = _sessionService.GetInterfaceVerison();
+
+            var modulesRead = _sharedComFunc.ModulesRead(interfaceVerison);
+
+            if (!modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.maengde_af_moduler_i_controller) ||
+                modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.maengde_af_moduler_i_display))
+            {
+                return;
+            }
+
+            try
+            {
+                ControllerType = modulesRead[ProtocolPropertyNameEnum.controller_kodenavn];
+                ControllerVersion = $"{modulesRead[ProtocolPropertyNameEnum.controller_major_version]}.{modulesRead[ProtocolPropertyNameEnum.controller_minro_version]}";
+                ControllerServices = modulesRead[ProtocolPropertyNameEnum.controller_services];
+                ControllerBase = modulesRead[ProtocolPropertyNameEnum.controller_kort];
+                ControllerProtocolControllerDisplay = modulesRead[ProtocolPropertyNameEnum.controller_protocol_controller_display_version];
+                ControllerProtocolControllerXport = modulesRead[ProtocolPropertyNameEnum.controller_protocol_controller_xPort_version];
+
+                DisplayType = modulesRead[ProtocolPropertyNameEnum.display_kodenavn];
+                DisplayVersion = $"{modulesRead[ProtocolPropertyNameEnum.display_major_version]}.{modulesRead[ProtocolPropertyNameEnum.display_minro_version]}";
+                DisplayServices = modulesRead[ProtocolPropertyNameEnum.display_services];
+                DisplayProtocol = modulesRead[ProtocolPropertyNameEnum.controller_protocol_controller_display_version];
+
+                SensorType = modulesRead[ProtocolPropertyNameEnum.sensor_kodenavn];
+                SensorVersion = $"{modulesRead[ProtocolPropertyNameEnum.sensor_major_version]}.{modulesRead[ProtocolPropertyNameEnum.sensor_minro_version]}";
+                SensorServices = modulesRead[ProtocolPropertyNameEnum.sensor_services];
+            }
+            catch (Exception e)
+            {
+                OnNavigatedTo(navigationContext);
+            }
+        }
+
+        public bool IsNavigationTarget(NavigationContext navigationContext)
+        {
+            return true;
+        }
+
+        public void OnNavigatedFrom(NavigationContext navigationContext)
+        {
+        }
+    }
+}
