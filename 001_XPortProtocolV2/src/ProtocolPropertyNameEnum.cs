@@ -177,5 +177,7 @@ namespace XPortProtocolV2 {
         Label4Våben = 165,
         Label5Planovn = 166,
         Label6Ude = 167,
+        ProtocolFrameAckNak = 168,
+        ProtocolFrameError = 169,
     }
 }

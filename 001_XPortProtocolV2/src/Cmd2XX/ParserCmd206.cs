@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using XPortProtocolV2.Base;
-using XPortProtocolV2.ProtocolResources;
 namespace XPortProtocolV2.Cmd2XX {
     public class ParserCmd206: ParserBase, IReadCommand {
         public Dictionary<ProtocolPropertyNameEnum, string> Parse(byte protocolVersion, byte[] arr) {

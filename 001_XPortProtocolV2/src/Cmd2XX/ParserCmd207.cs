@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using XPortProtocolV2.Base;
-using XPortProtocolV2.ProtocolResources;
 namespace XPortProtocolV2.Cmd2XX {
     public class ParserCmd207: ParserBase, IReadCommand {
         public Dictionary<ProtocolPropertyNameEnum, string> Parse(byte protocolVersion, byte[] arr) {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using XPortProtocolV2.Base;
-using XPortProtocolV2.ProtocolResources;
 
 namespace XPortProtocolV2.Cmd2XX {
     public class ParserCmd211 : ParserBase, IReadCommand {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using XPortProtocolV2;
+using Cmd1XX = XPortProtocolV2.Cmd1XX;
 
 namespace Shared
 {
@@ -619,7 +620,7 @@ namespace Shared
             framing.SetStream(rxBuffer);
 
             List<byte[]> retFrames = new List<byte[]>();
-            if (!framing.DecodeStream(ref retFrames))
+            if (!framing.DecodeStream(out retFrames))
             {
                 return false;
             }

@@ -154,23 +154,23 @@ namespace DorvaDor.ViewModels
             try
             {
                 // generic
-                KirkeNavn = values[ProtocolPropertyNameEnum.Kirkenavn];
-                HeatingTime = values[ProtocolPropertyNameEnum.Varmetid];
-                BufferTime = values[ProtocolPropertyNameEnum.Buffertid];
-                UseExternalCalendarSwitchOnOffState = values[ProtocolPropertyNameEnum.UseExternalCalendar] == "yes";
-                IsVentilationInstalledSwitchOnOffState = values[ProtocolPropertyNameEnum.VentilationEnabled] == "yes";
-                IsLoggingEnabledSwitchOnOffState = values[ProtocolPropertyNameEnum.LogEnabled] == "yes";
+                KirkeNavn = values[ProtocolPropertyNameEnum.ConfigurationKirkenavn];
+                HeatingTime = values[ProtocolPropertyNameEnum.ConfigurationHeatingTime];
+                BufferTime = values[ProtocolPropertyNameEnum.ConfigurationBuffertime];
+                UseExternalCalendarSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationUseExternalCalender] == "yes";
+                IsVentilationInstalledSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationVentilationEnalbed] == "yes";
+                IsLoggingEnabledSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationLogEnable] == "yes";
                 // pulse
-                PulseLength = values[ProtocolPropertyNameEnum.PulseCountSize];
-                PulseTimeHigh = values[ProtocolPropertyNameEnum.PulseCountHigh];
-                PulseTimeLow1 = values[ProtocolPropertyNameEnum.PulseCountLow1];
-                PulseTimeLow2 = values[ProtocolPropertyNameEnum.PulseCountLow2];
-                PulseCountPlanovn = values[ProtocolPropertyNameEnum.PulseCountPlanovn];
-                DisplayValg = DisplayValgList.Single(x => x.ItemDisplayText == values[ProtocolPropertyNameEnum.DisplaySelection]);
+                PulseLength = values[ProtocolPropertyNameEnum.ConfigurationPulseCountSize];
+                PulseTimeHigh = values[ProtocolPropertyNameEnum.ConfigurationPulseCountHigh];
+                PulseTimeLow1 = values[ProtocolPropertyNameEnum.ConfigurationPulseCountLow1];
+                PulseTimeLow2 = values[ProtocolPropertyNameEnum.ConfigurationPulseCountLow2];
+                PulseCountPlanovn = values[ProtocolPropertyNameEnum.ConfigurationPulseCountPlanovn];
+                DisplayValg = DisplayValgList.Single(x => x.ItemDisplayText == values[ProtocolPropertyNameEnum.ConfigurationDisplaySelection]);
                 // sensors:
-                MeanWindspeedLimit = values[ProtocolPropertyNameEnum.MeanWindspeedLimit];
-                CurrentWindspeedLimit = CurrentWindspeedLimit = values[ProtocolPropertyNameEnum.CurrentWindspeedLimit];
-                LogInterval = values[ProtocolPropertyNameEnum.LogInterval];
+                MeanWindspeedLimit = values[ProtocolPropertyNameEnum.ConfigurationMeanWindspeedLimit];
+                CurrentWindspeedLimit = CurrentWindspeedLimit = values[ProtocolPropertyNameEnum.ConfigurationCurrentWindspeedLimit];
+                LogInterval = values[ProtocolPropertyNameEnum.ConfigurationLogInterval];
             }
             catch (Exception)
             {
@@ -407,8 +407,8 @@ namespace DorvaDor.ViewModels
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.IsBusyStart));
 
             var displaySelection = DisplayValg.ItemDisplayText == "våbenhus"
-              ? BuilderCmd105Dto.DisplaySelectionEnum.LobbyVestibule
-              : BuilderCmd105Dto.DisplaySelectionEnum.Clergy;
+              ? BuilderCmd105Dto.DisplaySelectionEnum.Våbenhus
+              : BuilderCmd105Dto.DisplaySelectionEnum.Tårn;
             byte heatingTime = HeatingTime.AsByte();
             byte bufferTime = BufferTime.AsByte();
             byte pulseLength = PulseLength.AsByte();

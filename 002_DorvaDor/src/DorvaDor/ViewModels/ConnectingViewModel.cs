@@ -66,7 +66,7 @@ namespace DorvaDor.ViewModels
             _sharedComFunc = new SharedComFunc(_onDeviceSocket);
             var test =
                 _sharedComFunc.InterfaceVersionRead().SingleOrDefault(x =>
-                    x.Key == ProtocolPropertyNameEnum.InterfaceInfo);
+                    x.Key == ProtocolPropertyNameEnum.InterfaceVersion);
             if (test.IsDefault())
             {
                 Application.Current.Dispatcher.Invoke(() =>
@@ -91,10 +91,10 @@ namespace DorvaDor.ViewModels
             var passwordRead = _sharedComFunc.PasswordRead(version);
 
             NavigationParameters navigationParameters = new NavigationParameters();
-            navigationParameters.Add("sysadmin", passwordRead[ProtocolPropertyNameEnum.SysAdmin]);
-            navigationParameters.Add("admin", passwordRead[ProtocolPropertyNameEnum.Admin]);
-            navigationParameters.Add("organist", passwordRead[ProtocolPropertyNameEnum.Organist]);
-            navigationParameters.Add("gæst", passwordRead[ProtocolPropertyNameEnum.Guest]);
+            navigationParameters.Add("sysadmin", passwordRead[ProtocolPropertyNameEnum.PasswordSysAdmin]);
+            navigationParameters.Add("admin", passwordRead[ProtocolPropertyNameEnum.PasswordAdmin]);
+            navigationParameters.Add("organist", passwordRead[ProtocolPropertyNameEnum.PasswordOrganist]);
+            navigationParameters.Add("gæst", passwordRead[ProtocolPropertyNameEnum.PasswordGæst]);
             Application.Current.Dispatcher.Invoke(() =>
             {
                 _regionManager.RequestNavigate("ContentRegion", "EnterPasswordView", navigationParameters);

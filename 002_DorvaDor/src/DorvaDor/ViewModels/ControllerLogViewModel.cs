@@ -1009,9 +1009,9 @@ namespace DorvaDor.ViewModels
             var interfaceVersion = this._sessionService.GetInterfaceVerison();
             var data = this._sharedComFunc.ConfigurationRead(interfaceVersion);
 
-            if (data.ContainsKey(ProtocolPropertyNameEnum.ChurchName))
+            if (data.ContainsKey(ProtocolPropertyNameEnum.ConfigurationKirkenavn))
             {
-                this._churchName = data[ProtocolPropertyNameEnum.ChurchName];
+                this._churchName = data[ProtocolPropertyNameEnum.ConfigurationKirkenavn];
             }
 
             var user = this._sessionService.GetUserType();

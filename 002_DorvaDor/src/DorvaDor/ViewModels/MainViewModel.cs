@@ -99,7 +99,7 @@ namespace DorvaDor.ViewModels
 
                 try
                 {
-                    System.Diagnostics.Process.Start(System.AppDomain.CurrentDomain.BaseDirectory + "\\Selronix.exe");
+                    System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
                     System.Diagnostics.Process.GetCurrentProcess().Kill();
                 }
                 catch
@@ -124,7 +124,7 @@ namespace DorvaDor.ViewModels
             var blockControllerLog = false;
             try
             {
-                blockControllerLog = (configRead[ProtocolPropertyNameEnum.is_der_kommunikation_mellem_display_og_omformerkortene_permanent] == "yes");
+                blockControllerLog = (configRead[ProtocolPropertyNameEnum.ConfigurationLogEnable] == "yes");
             } catch (Exception e){} 
 
 
@@ -132,7 +132,7 @@ namespace DorvaDor.ViewModels
 
 
             var setLogFile = false;
-            if (userType >= UserTypeEnum.SysAdmin)
+            if (userType >= UserTypeEnum.Admin)
             {
                 MenuList.Add(new MenuItem { MenuText = "Systemtid", Url = "SystemTimeView" });
                 MenuList.Add(new MenuItem { MenuText = "Programmer", Url = "ProgramsView" });
@@ -152,6 +152,7 @@ namespace DorvaDor.ViewModels
             if (userType >= UserTypeEnum.God)
             {
                 MenuList.Add(new MenuItem { MenuText = "Konfiguration", Url = "ConfigurationView" });                
+                MenuList.Add(new MenuItem { MenuText = "Moduler", Url = "ModuleView" });
                 MenuList.Add(new MenuItem { MenuText = "Adgangskoder", Url = "PasswordsView" });
 
                 if (!setLogFile)

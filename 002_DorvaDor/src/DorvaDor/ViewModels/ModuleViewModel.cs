@@ -123,29 +123,29 @@ namespace DorvaDor.ViewModels
 
             var modulesRead = _sharedComFunc.ModulesRead(interfaceVerison);
 
-            if (!modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.maengde_af_moduler_i_controller) ||
-                modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.maengde_af_moduler_i_display))
+            if (!modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) ||
+                modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
             {
                 return;
             }
 
             try
             {
-                ControllerType = modulesRead[ProtocolPropertyNameEnum.controller_kodenavn];
-                ControllerVersion = $"{modulesRead[ProtocolPropertyNameEnum.controller_major_version]}.{modulesRead[ProtocolPropertyNameEnum.controller_minro_version]}";
-                ControllerServices = modulesRead[ProtocolPropertyNameEnum.controller_services];
-                ControllerBase = modulesRead[ProtocolPropertyNameEnum.controller_kort];
-                ControllerProtocolControllerDisplay = modulesRead[ProtocolPropertyNameEnum.controller_protocol_controller_display_version];
-                ControllerProtocolControllerXport = modulesRead[ProtocolPropertyNameEnum.controller_protocol_controller_xPort_version];
+                ControllerType = modulesRead[ProtocolPropertyNameEnum.ModuleControllerType];
+                ControllerVersion = $"{modulesRead[ProtocolPropertyNameEnum.ModuleControllerVersion]}.{modulesRead[ProtocolPropertyNameEnum.ModuleControllerRevision]}";
+                ControllerServices = modulesRead[ProtocolPropertyNameEnum.ModuleControllerServices];
+                ControllerBase = modulesRead[ProtocolPropertyNameEnum.ModuleControllerBase];
+                ControllerProtocolControllerDisplay = modulesRead[ProtocolPropertyNameEnum.ModuleControllerProtocolCtrlDisplay];
+                ControllerProtocolControllerXport = modulesRead[ProtocolPropertyNameEnum.ModuleControllerProtocolCtrlXport];
 
-                DisplayType = modulesRead[ProtocolPropertyNameEnum.display_kodenavn];
-                DisplayVersion = $"{modulesRead[ProtocolPropertyNameEnum.display_major_version]}.{modulesRead[ProtocolPropertyNameEnum.display_minro_version]}";
-                DisplayServices = modulesRead[ProtocolPropertyNameEnum.display_services];
-                DisplayProtocol = modulesRead[ProtocolPropertyNameEnum.controller_protocol_controller_display_version];
+                DisplayType = modulesRead[ProtocolPropertyNameEnum.ModuleControllerDisplayType];
+                DisplayVersion = $"{modulesRead[ProtocolPropertyNameEnum.ModuleControllerDisplayVersion]}.{modulesRead[ProtocolPropertyNameEnum.ModuleControllerDisplayRevision]}";
+                DisplayServices = modulesRead[ProtocolPropertyNameEnum.ModuleControllerDisplayServices];
+                DisplayProtocol = modulesRead[ProtocolPropertyNameEnum.ModuleControllerDisplayProtocolCtrlDisplay];
 
-                SensorType = modulesRead[ProtocolPropertyNameEnum.sensor_kodenavn];
-                SensorVersion = $"{modulesRead[ProtocolPropertyNameEnum.sensor_major_version]}.{modulesRead[ProtocolPropertyNameEnum.sensor_minro_version]}";
-                SensorServices = modulesRead[ProtocolPropertyNameEnum.sensor_services];
+                SensorType = modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorType];
+                SensorVersion = $"{modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorVersion]}.{modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorRevision]}";
+                SensorServices = modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorServices];
             }
             catch (Exception e)
             {

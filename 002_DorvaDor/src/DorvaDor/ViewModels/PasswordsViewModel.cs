@@ -179,15 +179,15 @@ namespace DorvaDor.ViewModels
 
             var values = this._sharedComFunc.PasswordRead(interfaceVersion);
 
-            if (!values.Any(x => x.Key == ProtocolPropertyNameEnum.unitAddress) || values.Any(x => x.Key == ProtocolPropertyNameEnum.serNumber))
+            if (!values.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) || values.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
                 return;
 
             try
             { 
-            SysAdmin = values[ProtocolPropertyNameEnum.pwSysAdmin];
-            Admin = values[ProtocolPropertyNameEnum.pwAdmin];
-            Organist = values[ProtocolPropertyNameEnum.pwOrganist];
-            Gæst = values[ProtocolPropertyNameEnum.pwGæst];
+            SysAdmin = values[ProtocolPropertyNameEnum.PasswordSysAdmin];
+            Admin = values[ProtocolPropertyNameEnum.PasswordAdmin];
+            Organist = values[ProtocolPropertyNameEnum.PasswordOrganist];
+            Gæst = values[ProtocolPropertyNameEnum.PasswordGæst];
             }
             catch (Exception)
             {

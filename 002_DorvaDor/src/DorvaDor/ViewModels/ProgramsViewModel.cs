@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
@@ -106,8 +106,8 @@ namespace DorvaDor.ViewModels
             {
                 var timer1 = ProgramList.Single(x => x.Id == 1);
                 cmd103.Timer1State = timer1.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Clr;
                 cmd103.Timer1StartHour = timer1.Source.StartHours.AsByte();
                 cmd103.Timer1StartMinutes = timer1.Source.StartMinutes.AsByte();
                 cmd103.Timer1StopHour = timer1.Source.StopHours.AsByte();
@@ -118,8 +118,8 @@ namespace DorvaDor.ViewModels
 
                 var timer2 = ProgramList.Single(x => x.Id == 2);
                 cmd103.Timer2State = timer2.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Clr;
                 cmd103.Timer2StartHour = timer2.Source.StartHours.AsByte();
                 cmd103.Timer2StartMinutes = timer2.Source.StartMinutes.AsByte();
                 cmd103.Timer2StopHour = timer2.Source.StopHours.AsByte();
@@ -130,8 +130,8 @@ namespace DorvaDor.ViewModels
 
                 var timer3 = ProgramList.Single(x => x.Id == 3);
                 cmd103.Timer3State = timer3.Source.State == "1" 
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Enabled 
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Set 
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Clr;
                 cmd103.Timer3StartHour = timer3.Source.StartHours.AsByte();
                 cmd103.Timer3StartMinutes = timer3.Source.StartMinutes.AsByte();
                 cmd103.Timer3StopHour = timer3.Source.StopHours.AsByte();
@@ -142,8 +142,8 @@ namespace DorvaDor.ViewModels
 
                 var timer4 = ProgramList.Single(x => x.Id == 4);
                 cmd103.Timer4State = timer4.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Clr;
                 cmd103.Timer4StartHour = timer4.Source.StartHours.AsByte();
                 cmd103.Timer4StartMinutes = timer4.Source.StartMinutes.AsByte();
                 cmd103.Timer4StopHour = timer4.Source.StopHours.AsByte();
@@ -154,8 +154,8 @@ namespace DorvaDor.ViewModels
 
                 var timer5 = ProgramList.Single(x => x.Id == 5);
                 cmd103.Timer5State = timer5.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Timer1Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd103Dto.TimerStateEnum.Clr;
                 cmd103.Timer5StartHour = timer5.Source.StartHours.AsByte();
                 cmd103.Timer5StartMinutes = timer5.Source.StartMinutes.AsByte();
                 cmd103.Timer5StopHour = timer5.Source.StopHours.AsByte();
@@ -169,8 +169,8 @@ namespace DorvaDor.ViewModels
             {
                 var timer6 = ProgramList.Single(x => x.Id == 6);
                 cmd106.Timer6State = timer6.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Clr;
                 cmd106.Timer6StartHour = timer6.Source.StartHours.AsByte();
                 cmd106.Timer6StartMinutes = timer6.Source.StartMinutes.AsByte();
                 cmd106.Timer6StopHour = timer6.Source.StopHours.AsByte();
@@ -181,8 +181,8 @@ namespace DorvaDor.ViewModels
                 
                 var timer7 = ProgramList.Single(x => x.Id == 7);
                 cmd106.Timer7State = timer7.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Clr;
                 cmd106.Timer7StartHour = timer7.Source.StartHours.AsByte();
                 cmd106.Timer7StartMinutes = timer7.Source.StartMinutes.AsByte();
                 cmd106.Timer7StopHour = timer7.Source.StopHours.AsByte();
@@ -193,8 +193,8 @@ namespace DorvaDor.ViewModels
                 
                 var timer8 = ProgramList.Single(x => x.Id == 8);
                 cmd106.Timer8State = timer8.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Clr;
                 cmd106.Timer8StartHour = timer8.Source.StartHours.AsByte();
                 cmd106.Timer8StartMinutes = timer8.Source.StartMinutes.AsByte();
                 cmd106.Timer8StopHour = timer8.Source.StopHours.AsByte();
@@ -205,8 +205,8 @@ namespace DorvaDor.ViewModels
                 
                 var timer9 = ProgramList.Single(x => x.Id == 9);
                 cmd106.Timer9State = timer9.Source.State == "1"
-                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Enabled
-                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Timer6Disabled;
+                    ? XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Set
+                    : XPortProtocolV2.Cmd1XX.BuilderCmd106Dto.TimerStateEnum.Clr;
                 cmd106.Timer9StartHour = timer9.Source.StartHours.AsByte();
                 cmd106.Timer9StartMinutes = timer9.Source.StartMinutes.AsByte();
                 cmd106.Timer9StopHour = timer9.Source.StopHours.AsByte();
@@ -262,12 +262,12 @@ namespace DorvaDor.ViewModels
                 var resultConfigurationRead = _sharedComFunc.ConfigurationRead(interfaceVerison);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    CalendarAllowUserChange = resultConfigurationRead[ProtocolPropertyNameEnum.OutputChangingUser] == "no";
+                    CalendarAllowUserChange = resultConfigurationRead[ProtocolPropertyNameEnum.ConfigurationUseExternalCalender] == "no";
                 });
 
                 var resultTimersRead = _sharedComFunc.TimersRead(interfaceVerison);
-                if (!resultTimersRead.Any(x => x.Key == ProtocolPropertyNameEnum.IsTimer1Error) ||
-                    resultTimersRead.Any(x => x.Key == ProtocolPropertyNameEnum.IsTimer6Error))
+                if (!resultTimersRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) ||
+                    resultTimersRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
                 {
                     return;
                 }

@@ -161,17 +161,17 @@ namespace DorvaDor.ViewModels
         {
             var protocolVersion = _sessionService.GetInterfaceVerison();
             var resultStatusRead = _sharedComFunc.StatusRead(protocolVersion);
-            if (!resultStatusRead.Any(x => x.Key == ProtocolPropertyNameEnum.Timeout)
-                || resultStatusRead.Any(x => x.Key == ProtocolPropertyNameEnum.ConnectFailure)) return;
+            if (!resultStatusRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak)
+                || resultStatusRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError)) return;
 
             try
             {
-                SystemModeRequestStatusAnlæg = SystemModeRequestStatusAnlægList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.SystemModeStatusAnlæg].ToUpperInvariant());
-                SystemModeRequestStatusGrundvarme = SystemModeRequestStatusGrundvarmeList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.SystemModeStatusGrundvarme].ToUpperInvariant());
-                SystemModeRequestStatusOrgelvarme = SystemModeRequestStatusOrgelvarmeList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.SystemModeStatusOrgelvarme].ToUpperInvariant());
-                SystemModeRequestStatusUdluftning = SystemModeRequestStatusUdluftningList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.SystemModeStatusUdluftning].ToUpperInvariant());
-                CurrentSystemMode = resultStatusRead[ProtocolPropertyNameEnum.SystemModeStatus];
-                LogUsageInPercent = string.Format("{0} %", resultStatusRead[ProtocolPropertyNameEnum.LogUsage]);
+                SystemModeRequestStatusAnlæg = SystemModeRequestStatusAnlægList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.StatusSmrStatusAnlæg].ToUpperInvariant());
+                SystemModeRequestStatusGrundvarme = SystemModeRequestStatusGrundvarmeList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.StatusGrundvarmeOnOffState].ToUpperInvariant());
+                SystemModeRequestStatusOrgelvarme = SystemModeRequestStatusOrgelvarmeList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.StatusOrgelvarmeOnOffState].ToUpperInvariant());
+                SystemModeRequestStatusUdluftning = SystemModeRequestStatusUdluftningList.Single(x => x.ItemDisplayText == resultStatusRead[ProtocolPropertyNameEnum.StatusVentilationOnOffState].ToUpperInvariant());
+                CurrentSystemMode = resultStatusRead[ProtocolPropertyNameEnum.StatusSeSystemMode];
+                LogUsageInPercent = string.Format("{0} %", resultStatusRead[ProtocolPropertyNameEnum.StatusLogBufferUsageInPercent]);
             }
             catch (Exception)
             {
@@ -179,8 +179,8 @@ namespace DorvaDor.ViewModels
             }
 
             var resultConfigurationRead = _sharedComFunc.ConfigurationRead(protocolVersion);
-            if (!resultConfigurationRead.Any(x => x.Key == ProtocolPropertyNameEnum.Timeout)
-                || resultConfigurationRead.Any(x => x.Key == ProtocolPropertyNameEnum.ConnectFailure)) return;
+            if (!resultConfigurationRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak)
+                || resultConfigurationRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError)) return;
 
             try
             {
@@ -190,7 +190,7 @@ namespace DorvaDor.ViewModels
                 }
                 else
                 {
-                    IsVentilationInstalled = resultConfigurationRead[ProtocolPropertyNameEnum.VentilationInstalled] == "yes";
+                    IsVentilationInstalled = resultConfigurationRead[ProtocolPropertyNameEnum.ConfigurationVentilationEnalbed] == "yes";
                 }
             }
             catch (Exception)
@@ -207,8 +207,8 @@ namespace DorvaDor.ViewModels
         {
             Thread.Sleep(delay);
 
-            var anlæg = BuilderCmd102Dto.TændSlukEnum.Uændret;   // 1
-            var effekt = BuilderCmd102Dto.EffektEnum.Uændret;    // 1
+            var anlæg = BuilderCmd102Dto.TændSlukEnum.Sluk;   // 1
+            var effekt = BuilderCmd102Dto.EffektEnum.Lav;    // 1
             if (SystemModeRequestStatusAnlæg.ItemDisplayText == "HØJ" || SystemModeRequestStatusAnlæg.ItemDisplayText == "LAV")
             {
                 anlæg = BuilderCmd102Dto.TændSlukEnum.Tænd;
@@ -218,19 +218,19 @@ namespace DorvaDor.ViewModels
                 }
             }
 
-            var grundvarme = BuilderCmd102Dto.TændSlukEnum.Uændret;
+            var grundvarme = BuilderCmd102Dto.TændSlukEnum.Sluk;
             if (SystemModeRequestStatusGrundvarme.ItemDisplayText == "ON")
             {
                 grundvarme = BuilderCmd102Dto.TændSlukEnum.Tænd;
             }
 
-            var orgel = BuilderCmd102Dto.TændSlukEnum.Uændret;
+            var orgel = BuilderCmd102Dto.TændSlukEnum.Sluk;
             if (SystemModeRequestStatusOrgelvarme.ItemDisplayText == "ON")
             {
                 orgel = BuilderCmd102Dto.TændSlukEnum.Tænd;
             }
 
-            var udluftning = BuilderCmd102Dto.TændSlukEnum.Uændret;
+            var udluftning = BuilderCmd102Dto.TændSlukEnum.Sluk;
             if (SystemModeRequestStatusUdluftning.ItemDisplayText == "ON")
             {
                 udluftning = BuilderCmd102Dto.TændSlukEnum.Tænd;

@@ -168,7 +168,7 @@ namespace DorvaDor.ViewModels
         {
             byte curIFVersion = _sessionService.GetInterfaceVerison();
             Dictionary<ProtocolPropertyNameEnum, string> results = _sharedComFunc.SystemTimeRead(curIFVersion);
-            if (!results.Any(x => x.Key == ProtocolPropertyNameEnum.Error) || results.Any(x => x.Key == ProtocolPropertyNameEnum.Warning))
+            if (!results.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) || results.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
             {
                 return;
             }

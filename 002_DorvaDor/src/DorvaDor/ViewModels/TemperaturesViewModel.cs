@@ -10,11 +10,8 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
 using Utils;
-using XPortProtocol;
 using XPortProtocolV2;
-using XPortProtocolV2.Bll;
 using XPortProtocolV2.Cmd1XX;
-using XPortProtocolV2.Cmd1XX.Models;
 using XPortProtocolV2.Extensions;
 
 namespace DorvaDor.ViewModels
@@ -357,20 +354,20 @@ namespace DorvaDor.ViewModels
                 var sensorLabels = _sharedComFunc.SensorLabelRead(interfaceVersion);
 
                 if (!sensorLabels.Any(x =>
-                    x.Key == ProtocolPropertyNameEnum.AntalSensorerSkuffertermostat) ||
-                    sensorLabels.Any(x => x.Key == ProtocolPropertyNameEnum.Error))
+                    x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) ||
+                    sensorLabels.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
                 {
                     return;
                 }
 
                 try
                 {
-                    LabelSkib = sensorLabels[ProtocolPropertyNameEnum.LabelSkib];
-                    LabelKor = sensorLabels[ProtocolPropertyNameEnum.LabelKor];
-                    LabelOrgel = sensorLabels[ProtocolPropertyNameEnum.LabelOrgel];
-                    LabelVåben = sensorLabels[ProtocolPropertyNameEnum.LabelVaaben];
-                    LabelPlanovne = sensorLabels[ProtocolPropertyNameEnum.LabelPlan];
-                    LabelUde = sensorLabels[ProtocolPropertyNameEnum.LabelUde];
+                    LabelSkib = sensorLabels[ProtocolPropertyNameEnum.Label1Skib];
+                    LabelKor = sensorLabels[ProtocolPropertyNameEnum.Label2Kor];
+                    LabelOrgel = sensorLabels[ProtocolPropertyNameEnum.Label3Orgel];
+                    LabelVåben = sensorLabels[ProtocolPropertyNameEnum.Label4Våben];
+                    LabelPlanovne = sensorLabels[ProtocolPropertyNameEnum.Label5Planovn];
+                    LabelUde = sensorLabels[ProtocolPropertyNameEnum.Label6Ude];
                 }
                 catch (Exception)
                 {
@@ -380,8 +377,8 @@ namespace DorvaDor.ViewModels
 
             Dictionary<ProtocolPropertyNameEnum, string> result = _sharedComFunc.TemperatureRead(interfaceVersion);
 
-            if (!result.Any(x => x.Key == ProtocolPropertyNameEnum.AntalSensorerSkuffertermostat) ||
-                  result.Any(x => x.Key == ProtocolPropertyNameEnum.Error))
+            if (!result.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) ||
+                  result.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
             {
                 return;
             }
@@ -391,14 +388,14 @@ namespace DorvaDor.ViewModels
                 SensorPresentSkib = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentSkib] == "1");
                 SensorPresentKor = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentKor] == "1");
                 SensorPresentOrgel = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentOrgel] == "1");
-                SensorPresentVåben = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentVaaben] == "1");
+                SensorPresentVåben = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentVåben] == "1");
                 SensorPresentPlan = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentPlan] == "1");
                 SensorPresentUde = IsEnabled(result[ProtocolPropertyNameEnum.SensorPresentUde] == "1"); 
 
                 TemperaturSkib = result[ProtocolPropertyNameEnum.TemperaturSkib];
                 TemperaturKor = result[ProtocolPropertyNameEnum.TemperaturKor];
                 TemperaturOrgel = result[ProtocolPropertyNameEnum.TemperaturOrgel];
-                TemperaturVåben = result[ProtocolPropertyNameEnum.TemperaturVaaben];
+                TemperaturVåben = result[ProtocolPropertyNameEnum.TemperaturVåben];
                 TemperaturPlan = result[ProtocolPropertyNameEnum.TemperaturPlan];
                 TemperaturUde = result[ProtocolPropertyNameEnum.TemperaturUde];
                 RelativFugtighedUde = result[ProtocolPropertyNameEnum.RelativFugtighedUde];
@@ -407,14 +404,14 @@ namespace DorvaDor.ViewModels
                 TermostatSkib = TermostatSkibList.Single(x => x.ItemDisplayText == result[ProtocolPropertyNameEnum.TermostatSkib]);
                 TermostatKor = TermostatKorList.Single(x => x.ItemDisplayText == result[ProtocolPropertyNameEnum.TermostatKor]);
                 TermostatOrgel = TermostatOrgelList.Single(x => x.ItemDisplayText == result[ProtocolPropertyNameEnum.TermostatOrgel]);
-                TermostatVåbenhus = TermostatVåbenhusList.Single(x => x.ItemDisplayText == result[ProtocolPropertyNameEnum.TermostatVaaben]);
+                TermostatVåbenhus = TermostatVåbenhusList.Single(x => x.ItemDisplayText == result[ProtocolPropertyNameEnum.TermostatVåbenhus]);
                 TermostatGrundvarme = TermostatGrundvarmeList.Single(x => x.ItemDisplayText == result[ProtocolPropertyNameEnum.TermostatGrundvarme]);
 
-                MeanWindSpeed1 = result[ProtocolPropertyNameEnum.MeanWindSpeed1].ToDivideBy10ToString();
-                CurrentWindSpeed1 = result[ProtocolPropertyNameEnum.CurrentWindSpeed1].ToDivideBy10ToString();
+                MeanWindSpeed1 = result[ProtocolPropertyNameEnum.MeanWindspeed1].ToDivideBy10ToString();
+                CurrentWindSpeed1 = result[ProtocolPropertyNameEnum.CurrentWindspeed1].ToDivideBy10ToString();
                 Raining1 = result[ProtocolPropertyNameEnum.Raining1] == "1" ? "Ja" : "Nej";
-                MeanWindSpeed2 = result[ProtocolPropertyNameEnum.MeanWindSpeed2].ToDivideBy10ToString();
-                CurrentWindSpeed2 = result[ProtocolPropertyNameEnum.CurrentWindSpeed2].ToDivideBy10ToString();
+                MeanWindSpeed2 = result[ProtocolPropertyNameEnum.MeanWindspeed2].ToDivideBy10ToString();
+                CurrentWindSpeed2 = result[ProtocolPropertyNameEnum.CurrentWindspeed2].ToDivideBy10ToString();
                 Raining2 = result[ProtocolPropertyNameEnum.Raining2] == "1" ? "Ja" : "Nej";
                 SensorWindAndRainHeadersLabels = true;
 

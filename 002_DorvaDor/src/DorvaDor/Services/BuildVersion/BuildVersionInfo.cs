@@ -1,0 +1,9 @@
+using System;
+
+namespace DorvaDor.Services.BuildVersion
+{
+    public class BuildVersionInfo
+    {
+        public Version BuildVersion => GetType().Assembly.GetName().Version;
+    }
+}

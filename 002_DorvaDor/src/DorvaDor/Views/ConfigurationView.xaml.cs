@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace DorvaDor.Views
+{
+    public partial class ConfigurationView : UserControl
+    {
+        public ConfigurationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

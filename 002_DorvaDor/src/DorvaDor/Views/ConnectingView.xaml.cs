@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace DorvaDor.Views
+{
+    public partial class ConnectingView : UserControl
+    {
+        public ConnectingView()
+        {
+            InitializeComponent();
+        }
+    }
+}

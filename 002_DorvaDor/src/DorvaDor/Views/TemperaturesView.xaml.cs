@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace DorvaDor.Views
+{
+    public partial class TemperaturesView : UserControl
+    {
+        public TemperaturesView()
+        {
+            InitializeComponent();
+        }
+    }
+}

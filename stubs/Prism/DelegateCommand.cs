@@ -1,0 +1,39 @@
+// Stand-in for Prism.Commands.DelegateCommand and DelegateCommand<T> (Prism.Core): commands that run their action.
+using System;
+using System.Windows.Input;
+
+namespace Prism.Commands
+{
+    public class DelegateCommand : DelegateCommand<object>
+    {
+        public DelegateCommand(Action executeMethod) : base(parameter => executeMethod())
+        {
+        }
+    }
+
+    public class DelegateCommand<T> : ICommand
+    {
+        private readonly Action<T> _executeMethod;
+
+        public DelegateCommand(Action<T> executeMethod)
+        {
+            _executeMethod = executeMethod;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            _executeMethod((T)parameter);
+        }
+    }
+}
