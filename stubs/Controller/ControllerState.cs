@@ -56,11 +56,16 @@ namespace Controller
 
         public static ControllerState Load(string settingsFile)
         {
-            return new ControllerState(File.ReadAllLines(settingsFile, Encoding.UTF8)
+            return new ControllerState(ReadSettings(settingsFile));
+        }
+
+        public static Dictionary<string, string> ReadSettings(string settingsFile)
+        {
+            return File.ReadAllLines(settingsFile, Encoding.UTF8)
                 .Select(x => x.Trim())
                 .Where(x => x.Length > 0 && !x.StartsWith("#"))
                 .Select(x => x.Split(new[] { '=' }, 2))
-                .ToDictionary(x => x[0].Trim(), x => x[1].Trim()));
+                .ToDictionary(x => x[0].Trim(), x => x[1].Trim());
         }
 
         /// <summary>The whole reply to one request: a frame with the request's command byte, ack (6) or nack (21).</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Controller;
@@ -20,10 +19,7 @@ namespace DorvaDor.Tests
 
         public TestController(UserTypeEnum userType = UserTypeEnum.Admin, params string[] settings)
         {
-            var values = File.ReadAllLines("controller.settings")
-                .Where(x => x.Contains("=") && !x.StartsWith("#"))
-                .Select(x => x.Split(new[] { '=' }, 2))
-                .ToDictionary(x => x[0], x => x[1]);
+            var values = ControllerState.ReadSettings("controller.settings");
             foreach (var setting in settings.Select(x => x.Split('=')))
             {
                 values[setting[0]] = setting[1];
