@@ -824,7 +824,7 @@ namespace DorvaDor.ViewModels
 
             #endregion
 
-            await this.DownloadLog();
+            if (!await this.DownloadLog()) return;
 
             var user = this._sessionService.GetUserType();
             if (this._exportFormat == "text" || this._exportFormat == "easylog")
@@ -929,7 +929,7 @@ namespace DorvaDor.ViewModels
             Messenger.Default.Send(new NotificationMessage(AppConfig.IsBusyEnd));
         }
 
-        private async Task DownloadLog()
+        private async Task<bool> DownloadLog()
         {
 
             Application.Current.Dispatcher.Invoke(() =>
@@ -939,7 +939,7 @@ namespace DorvaDor.ViewModels
 
             this.Message = "Henter data. Vent venligst...";
 
-            await this.ExecuteDownload();
+            return await this.ExecuteDownload();
         }
 
         private void DownloadProgress(int percentDone)
@@ -957,7 +957,12 @@ namespace DorvaDor.ViewModels
                 if (!this._sharedComFunc.DownloadLogData(ref arrayByteData, this.DownloadProgress))
                 {
                     this.Message = "Fejl. Data blev ikke hentet rigtigt.";
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        Messenger.Default.Send(new NotificationMessage(AppConfig.IsBusyEnd));
+                    });
                     tcs.SetResult(false);
+                    return;
                 }
 
                 this.DataDownloadProgress = "";
