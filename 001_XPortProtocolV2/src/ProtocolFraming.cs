@@ -44,6 +44,7 @@ namespace XPortProtocolV2
         public void SetStream(byte[] stream)
         {
             _stream = stream;
+            _idx = 0;
         }
         public byte Next()
         {
@@ -53,7 +54,7 @@ namespace XPortProtocolV2
         public bool DecodeStream(out List<byte[]> result)
         {
             result = new List<byte[]>();
-            do
+            while (_idx != _stream.Length)
             {
                 var peekByte = Next();
                 if (peekByte == START_OF_FRAME)
@@ -89,7 +90,7 @@ namespace XPortProtocolV2
                     }
                 }
 
-            } while (_idx != _stream.Length);
+            }
 
             var result2 = new List<byte[]>();
             foreach (var x in result)
@@ -126,7 +127,12 @@ namespace XPortProtocolV2
 
                 if (_buffer.Count < (aplLen + AdditionalProtocolBytes)) return false;
 
-                if (_buffer[aplLen + 4] != END_OF_FRAME) return false;
+                if (_buffer[aplLen + 4] != END_OF_FRAME)
+                {
+                    // not a frame: look for the next start byte
+                    _buffer.RemoveAt(0);
+                    return false;
+                }
                 byte checkSum = _buffer[aplLen + 3];
 
                 byte calculatedCheckSum = 0;
@@ -134,7 +140,11 @@ namespace XPortProtocolV2
                     calculatedCheckSum += _buffer[i];
 
                 if (calculatedCheckSum != checkSum)
+                {
+                    // a damaged frame: drop it
+                    _buffer.RemoveRange(0, aplLen + AdditionalProtocolBytes);
                     return false;
+                }
 
             }
 

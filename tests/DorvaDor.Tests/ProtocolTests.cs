@@ -136,7 +136,7 @@ namespace DorvaDor.Tests
             {
                 reply[Key.RelativFugtighedUde], reply[Key.TermostatSkib], reply[Key.TermostatGrundvarme], reply[Key.Raining1], reply[Key.Raining2]
             });
-            Assert.Equal(("1", "03,9"), (reply[Key.SensorPresentWindSpeed0], reply[Key.SensorPresentTemperatureExtern]));
+            Assert.Equal(("1", "1", "03,9"), (reply[Key.SensorPresentWindSpeed0], reply[Key.SensorPresentTemperatureExtern], reply[Key.TemperatureExtern]));
 
             Assert.Equal(25, Parse(18, 200, payload).Count);
             Assert.Empty(Parse(17, 200, payload));
@@ -241,7 +241,9 @@ namespace DorvaDor.Tests
             Assert.Equal(new byte[] { 30, 8, 15, 2, 127 }, payload);
 
             frame[frame.Length - 2]++;
-            Assert.False(new ProtocolFraming().Decode(frame, out _, out _));
+            Assert.False(framing.Decode(frame, out _, out _));
+            frame[frame.Length - 2]--;
+            Assert.True(framing.Decode(frame, out _, out _));
         }
 
         [Fact]
@@ -255,9 +257,8 @@ namespace DorvaDor.Tests
             Assert.Equal(new[] { new byte[] { 1, 2, 3 }, new byte[] { 4, 5 } }, result);
 
             frames[frames.Length - 2]++;
-            var badFraming = new ProtocolFraming();
-            badFraming.SetStream(frames);
-            Assert.False(badFraming.DecodeStream(out _));
+            framing.SetStream(frames);
+            Assert.False(framing.DecodeStream(out _));
         }
 
         private static byte[] LogEntry(byte logId, params byte[] data)

@@ -148,12 +148,12 @@ namespace XPortProtocolV2.Cmd2XX
                 this.Uint8 = this.Next1();
                 this.Str = this.Uint8.ToString();
                 this.Str = this.Str.Replace("255", "Fejl");
-                this.Result.Add(ProtocolPropertyNameEnum.TemperatureExtern, this.Str);
+                this.Result.Add(ProtocolPropertyNameEnum.SensorPresentTemperatureExtern, this.Str);
 
                 this.BArr = this.NextX(2);
                 this.Int16 = System.BitConverter.ToInt16(this.BArr, 0);
                 this.Str = ToFormattedTemperature(this.Int16);
-                this.Result.Add(ProtocolPropertyNameEnum.SensorPresentTemperatureExtern, this.Str);
+                this.Result.Add(ProtocolPropertyNameEnum.TemperatureExtern, this.Str);
 
                 this.Uint8 = this.Next1();
                 this.Str = this.Uint8.ToString();
