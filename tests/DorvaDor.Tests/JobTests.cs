@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using DorvaDor.Properties;
 using DorvaDor.Services.ApplicationState;
 using DorvaDor.Services.BuildVersion;
 using DorvaDor.Services.SavedChurch;
 using DorvaDor.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
+using Prism.Commands;
 using Prism.Regions;
 using Shared;
 using XPortProtocolV2;
@@ -55,6 +57,8 @@ namespace DorvaDor.Tests
 
             viewModel.SelectedItem = viewModel.Items[2];
             viewModel.ConnectCommand.Execute(null);
+            viewModel.SelectedItem = viewModel.Items[0]; // "Addresse 1": no port
+            viewModel.ConnectCommand.Execute(null);
             Assert.Single(regionManager.Requests);
         }
 
@@ -90,6 +94,7 @@ namespace DorvaDor.Tests
                 Assert.True(comFunc.InterfaceVersionWrite(new BuilderCmd111Dto { InterfaceInfo = AppConfig.ClientInterfaceVersion }));
                 Assert.Equal(new[] { "system", "admin", "organist", "gæst" }, Passwords(comFunc));
             }
+            Assert.False(new OnDeviceSocketWindows().Connect("kirke.invalid", 10001)); // a name that doesn't resolve
         }
 
         private static EnterPasswordViewModel LoginScreen(TestController controller, RecordingRegionManager regionManager)
@@ -298,6 +303,34 @@ namespace DorvaDor.Tests
             }
         }
 
+        [Theory]
+        [InlineData(typeof(ConfigurationViewModel), false)]
+        [InlineData(typeof(ModuleViewModel), false)]
+        [InlineData(typeof(StatusViewModel), true)]
+        [InlineData(typeof(SystemTimeViewModel), false)]
+        [InlineData(typeof(TemperaturesViewModel), true)]
+        public void AScreenAsksOnceATickForAReplyItCannotShowAndThenSavesNothing(Type screen, bool saves)
+        {
+            using (var controller = new TestController())
+            {
+                controller.Session.SetInterfaceVerison(17); // an older controller, whose replies the parsers don't read
+                var socket = new CountingSocket(controller.Socket);
+                var viewModel = (INavigationAware)Activator.CreateInstance(screen, socket, controller.Session);
+                viewModel.OnNavigatedTo(NoParameters);
+                TestController.WaitFor(() => socket.Requests > 0);
+                Thread.Sleep(500);
+                Assert.Equal(1, socket.Requests);
+
+                if (saves)
+                {
+                    StartEditing();
+                    ((DelegateCommand)screen.GetProperty("SaveCommand").GetValue(viewModel)).Execute(null);
+                    Assert.Equal(1, socket.Requests);
+                }
+                viewModel.OnNavigatedFrom(NoParameters);
+            }
+        }
+
         private static string[] Passwords(SharedComFunc comFunc)
         {
             var values = comFunc.PasswordRead(20);
@@ -359,6 +392,11 @@ namespace DorvaDor.Tests
             using (var controller = new TestController())
             {
                 var viewModel = new ProgramsViewModel(new RecordingRegionManager(), controller.Socket, controller.Session);
+                var notifications = new List<string>();
+                Messenger.Default.Register<NotificationMessage>(notifications, x => notifications.Add(x.Notification));
+                viewModel.SaveCommand.Execute(null); // before the list is filled: nothing to write, and the busy mark ends
+                Messenger.Default.Unregister(notifications);
+                Assert.Equal(AppConfig.IsBusyEnd, notifications.Last());
 
                 // ProgramsViewModel.OnNavigatedTo fills its list on the WPF dispatcher from this reply
                 var timers = controller.ComFunc.TimersRead(20);
@@ -420,6 +458,10 @@ namespace DorvaDor.Tests
                 viewModel.ClearLogCommand.Execute(null);
                 comFunc.TemperatureRead(20);
                 Assert.IsType<Enviroment2ControllerLogEntryV1>(Assert.Single(DownloadLog(comFunc)));
+
+                controller.Socket.Close(); // the link is lost
+                var frames = new List<byte[]>();
+                Assert.False(comFunc.DownloadLogData(ref frames, percent => { }));
             }
         }
     }

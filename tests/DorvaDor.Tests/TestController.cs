@@ -72,4 +72,32 @@ namespace DorvaDor.Tests
             Requests.Add((regionName, source, navigationParameters));
         }
     }
+
+    /// <summary>The program's socket, counting the requests that a screen sends through it.</summary>
+    public class CountingSocket : IOnDeviceSocket
+    {
+        private readonly IOnDeviceSocket _socket;
+        private int _requests;
+
+        public CountingSocket(IOnDeviceSocket socket)
+        {
+            _socket = socket;
+        }
+
+        public int Requests => _requests;
+
+        public bool Connect(string ip, int port) => _socket.Connect(ip, port);
+
+        public int Send(byte[] data)
+        {
+            Interlocked.Increment(ref _requests);
+            return _socket.Send(data);
+        }
+
+        public int Receive(byte[] buffer) => _socket.Receive(buffer);
+
+        public int Receive(byte[] buffer, int total, int bytesToRead) => _socket.Receive(buffer, total, bytesToRead);
+
+        public void Close() => _socket.Close();
+    }
 }

@@ -15,7 +15,10 @@ namespace Shared
             {
                 try
                 {
-                    _socket.Disconnect(false);
+                    if (_socket.Connected)
+                    {
+                        _socket.Disconnect(false);
+                    }
                     _socket.Close();
                 }
                 catch (Exception ex)
@@ -27,22 +30,23 @@ namespace Shared
 
         public bool Connect(string ipOrHostname, int port)
         {
-            if (!IPAddress.TryParse(ipOrHostname, out IPAddress ip))
-            {
-                ip = Dns.GetHostEntry(ipOrHostname).AddressList.FirstOrDefault();
-            }
-
-            var endPoint = new IPEndPoint(ip, port);
-
-            _socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-            _socket.ReceiveTimeout = 5000;
-            _socket.SendTimeout = 5000;
             try
             {
+                if (!IPAddress.TryParse(ipOrHostname, out IPAddress ip))
+                {
+                    ip = Dns.GetHostEntry(ipOrHostname).AddressList.FirstOrDefault();
+                }
+
+                var endPoint = new IPEndPoint(ip, port);
+
+                _socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                _socket.ReceiveTimeout = 5000;
+                _socket.SendTimeout = 5000;
                 _socket.Connect(endPoint);
             }
             catch (Exception ex)
             {
+                _socket?.Close();
                 return false;
             }
 
@@ -97,6 +101,7 @@ namespace Shared
             {
                 _socket.Disconnect(false);
             }
+            _socket?.Close();
         }
     }
 }

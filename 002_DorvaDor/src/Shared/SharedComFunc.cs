@@ -437,6 +437,11 @@ namespace Shared
 
             byte[] rxBuffer = new byte[7];
             int ret = _onDeviceSocket.Receive(rxBuffer);
+            if (ret == ERR_SOCKET)
+            {
+                return false;
+            }
+
             byte[] result = new byte[ret];
             Array.Copy(rxBuffer, result, ret);
 
@@ -533,6 +538,11 @@ namespace Shared
 
             byte[] rxBuffer = new byte[7];
             int ret = _onDeviceSocket.Receive(rxBuffer);
+            if (ret == ERR_SOCKET)
+            {
+                return false;
+            }
+
             byte[] result = new byte[ret];
             Array.Copy(rxBuffer, result, ret);
 

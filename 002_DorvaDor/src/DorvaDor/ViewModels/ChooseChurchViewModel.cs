@@ -88,6 +88,10 @@ namespace DorvaDor.ViewModels
             _applicationStateService.SetSelectedChurchLocation(SelectedItem.Location);
 
             string[] locationPort = SelectedItem.Location.Split(':');
+            if (locationPort.Length < 2)
+            {
+                return;
+            }
 
             var navigationParameters = new NavigationParameters();
             navigationParameters.Add("location", locationPort[0]);

@@ -174,7 +174,7 @@ namespace DorvaDor.ViewModels
             }
             catch (Exception)
             {
-                Update();
+                // read again at the timer's next tick
             }
         }
 
@@ -404,6 +404,18 @@ namespace DorvaDor.ViewModels
                 return;
             }
 
+            if (!LogInterval.IsValueBetween0And255())
+            {
+                DisplayModalPopUp("[Log-interval] skal være et tal mellem 0 og 255!");
+                return;
+            }
+
+            if (DisplayValg == null)
+            {
+                DisplayModalPopUp("[Display] er ikke valgt!");
+                return;
+            }
+
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.IsBusyStart));
 
             var displaySelection = DisplayValg.ItemDisplayText == "våbenhus"
@@ -471,6 +483,7 @@ namespace DorvaDor.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            Messenger.Default.Unregister(this);
             _load.Dispose();
             _load = null;
         }

@@ -83,12 +83,30 @@ namespace DorvaDor.ViewModels
             if (!_sharedComFunc.InterfaceVersionWrite(new BuilderCmd111Dto()
                               {InterfaceInfo = AppConfig.ClientInterfaceVersion}))
             {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    NavigationParameters protocolParameters = new NavigationParameters();
+                    protocolParameters.Add("why", "protocol-not-supported");
+                    protocolParameters.Add("interface_info", test.Value);
+                    _regionManager.RequestNavigate("ContentRegion", "FirstView", protocolParameters);
+                });
                 return;
             }
 
             var version = _sessionService.GetInterfaceVerison();
 
             var passwordRead = _sharedComFunc.PasswordRead(version);
+            if (!passwordRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak)
+                || passwordRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
+            {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    NavigationParameters inUseParameters = new NavigationParameters();
+                    inUseParameters.Add("caurse", "in-use");
+                    _regionManager.RequestNavigate("ContentRegion", "ChooseChurchView", inUseParameters);
+                });
+                return;
+            }
 
             NavigationParameters navigationParameters = new NavigationParameters();
             navigationParameters.Add("sysadmin", passwordRead[ProtocolPropertyNameEnum.PasswordSysAdmin]);

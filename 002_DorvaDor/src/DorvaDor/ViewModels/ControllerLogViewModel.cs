@@ -354,7 +354,7 @@ namespace DorvaDor.ViewModels
 
                     if (type == "csv")
                     {
-                        sb.AppendLine($"{entry.Syncron.ToString("yyyy-MM-dd;HH:mm:ss")};ERR;{entry.Argument0};{entry.Argument1};{entry.Argument2};{entry.Argument3}");
+                        sb.AppendLine($"{entry.Syncron.ToString("yyyy-MM-dd;HH:mm:ss")};ERR;{entry.ErrorId};{entry.Argument0};{entry.Argument1};{entry.Argument2};{entry.Argument3}");
                     }
                 }
 
@@ -691,7 +691,7 @@ namespace DorvaDor.ViewModels
                     if (type == "csv")
                     {
                         sb.AppendLine(
-                            $"{log.Syncron.ToString("yyyy-MM-dd;HH:mm:ss")};ENV;{log.TemperaturSkib};{log.TemperaturKor};{log.TemperaturOrgel};{log.TemperaturVåben};{log.TemperaturPlan};{log.TemperaturUde};{log.RelativFugtighedSkib};{log.RelativFugtighedUde};{log.Vindhastighed1};{log.Vindhastighed2}");
+                            $"{log.Syncron.ToString("yyyy-MM-dd;HH:mm:ss")};ENV;{log.TemperaturSkib};{log.TemperaturKor};{log.TemperaturOrgel};{log.TemperaturVåben};{log.TemperaturPlan};{log.TemperaturUde};{log.TemperaturEkstern};{log.RelativFugtighedSkib};{log.RelativFugtighedUde};{log.RelativFugtighedEkstern};{log.Vindhastighed1};{log.Vindhastighed2}");
                     }
 
                     if (type == "easylog")
@@ -855,7 +855,9 @@ namespace DorvaDor.ViewModels
             {
                 if (user == UserTypeEnum.Admin)
                 {
-                    this.SaveToFile(this.GetAndFormatLogAsType<EnviromentControllerLogEntryV1>(this._exportFormat), "csv");
+                    this.SaveToFile(this._sessionService.GetInterfaceVerison() > 19
+                        ? this.GetAndFormatLogAsType<Enviroment2ControllerLogEntryV1>(this._exportFormat)
+                        : this.GetAndFormatLogAsType<EnviromentControllerLogEntryV1>(this._exportFormat), "csv");
                 }
                 else if (user == UserTypeEnum.SysAdmin || user == UserTypeEnum.God)
                 {
@@ -885,6 +887,7 @@ namespace DorvaDor.ViewModels
 
         private void SaveToFile(string content, string defaultExt)
         {
+            this._deleteLog = false;
             var dlg = new SaveFileDialog();
             dlg.DefaultExt = defaultExt;
             if (defaultExt == "txt")
@@ -1026,7 +1029,7 @@ namespace DorvaDor.ViewModels
             }
             else if (user == UserTypeEnum.Admin)
             {
-                this.ShowWarningAboutAutoDeleteLogAfterDownload = false;
+                this.ShowWarningAboutAutoDeleteLogAfterDownload = true;
             }
 
             this.IsEnabledDueToPidVersion = this._sessionService.GetInterfaceVerison() > 19;

@@ -50,6 +50,7 @@ namespace DorvaDor.ViewModels
 
             _onDeviceSocket.Close();
             _sessionService.Reset();
+            this.Message = "";
             var navigationParameters = navigationContext.Parameters;
 
 

@@ -208,6 +208,7 @@ namespace DorvaDor.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            Messenger.Default.Unregister(this);
         }
     }
 

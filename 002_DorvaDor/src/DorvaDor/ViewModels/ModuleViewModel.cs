@@ -147,9 +147,9 @@ namespace DorvaDor.ViewModels
                 SensorVersion = $"{modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorVersion]}.{modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorRevision]}";
                 SensorServices = modulesRead[ProtocolPropertyNameEnum.ModuleControllerSensorServices];
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                OnNavigatedTo(navigationContext);
+                // shown again at the next visit
             }
         }
 

@@ -94,7 +94,14 @@ namespace DorvaDor.ViewModels
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.EditStart));
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.IsBusyStart));
 
-            SaveTimers();
+            try
+            {
+                SaveTimers();
+            }
+            catch (Exception)
+            {
+                // the list is not read in full: nothing is written
+            }
 
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.EditEnd));
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.IsBusyEnd));

@@ -175,7 +175,8 @@ namespace DorvaDor.ViewModels
             }
             catch (Exception)
             {
-                Update();
+                // read again at the timer's next tick
+                return;
             }
 
             var resultConfigurationRead = _sharedComFunc.ConfigurationRead(protocolVersion);
@@ -206,6 +207,14 @@ namespace DorvaDor.ViewModels
         private void Save(int delay = 0)
         {
             Thread.Sleep(delay);
+
+            if (SystemModeRequestStatusAnlæg == null || SystemModeRequestStatusGrundvarme == null
+                || SystemModeRequestStatusOrgelvarme == null || SystemModeRequestStatusUdluftning == null)
+            {
+                // nothing read from the controller yet
+                _load.Change(1000, 5000);
+                return;
+            }
 
             var anlæg = BuilderCmd102Dto.TændSlukEnum.Sluk;   // 1
             var effekt = BuilderCmd102Dto.EffektEnum.Lav;    // 1
@@ -340,6 +349,7 @@ namespace DorvaDor.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            Messenger.Default.Unregister(this);
             _load.Dispose();
             _load = null;
         }

@@ -188,7 +188,7 @@ namespace DorvaDor.ViewModels
             }
             catch (Exception)
             {
-                Update();
+                // read again at the timer's next tick
             }
         }
 
@@ -255,6 +255,7 @@ namespace DorvaDor.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            Messenger.Default.Unregister(this);
             _load.Dispose();
             _load = null;
         }

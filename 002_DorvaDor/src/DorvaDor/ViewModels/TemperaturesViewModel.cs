@@ -424,7 +424,7 @@ namespace DorvaDor.ViewModels
             }
             catch (Exception)
             {
-                Update();
+                // read again at the timer's next tick
             }
 
             _labelSet = true;
@@ -438,6 +438,13 @@ namespace DorvaDor.ViewModels
         private void Save(int delay = 0)
         {
             Thread.Sleep(delay);
+
+            if (TermostatSkib == null || TermostatKor == null || TermostatOrgel == null || TermostatVåbenhus == null || TermostatGrundvarme == null)
+            {
+                // nothing read from the controller yet
+                _load.Change(1000, 5000);
+                return;
+            }
 
             var valSkib = TermostatSkib.ItemDisplayText.ParseToDoubleDanishCulture();
             var valKor = TermostatKor.ItemDisplayText.ParseToDoubleDanishCulture();
@@ -510,6 +517,7 @@ namespace DorvaDor.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            Messenger.Default.Unregister(this);
             _load.Dispose();
             _load = null;
         }
