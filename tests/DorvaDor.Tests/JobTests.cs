@@ -32,7 +32,7 @@ namespace DorvaDor.Tests
         [Fact]
         public void TheChurchListConnectsToTheChosenChurchsHostAndPort()
         {
-            ApplicationStateData.Default.ApplicationFirstRun = true;
+            Settings.Default.ApplicationFirstRun = true;
             var savedChurchService = new SavedChurchService();
             var churches = savedChurchService.Get();
             churches[1].Location = "localhost:10001";
@@ -65,7 +65,7 @@ namespace DorvaDor.Tests
         [Fact]
         public void EditingAChurchSavesItAndReturnsToTheList()
         {
-            ApplicationStateData.Default.ApplicationFirstRun = true;
+            Settings.Default.ApplicationFirstRun = true;
             var savedChurchService = new SavedChurchService();
             var applicationStateService = new ApplicationStateService();
             var regionManager = new RecordingRegionManager();

@@ -50,17 +50,17 @@ namespace DorvaDor.Tests
         [Fact]
         public void SavedChurchesSurviveASaveAndAFreshReadAfterTheFirstRunsDefaults()
         {
-            ApplicationStateData.Default.ApplicationFirstRun = true;
+            Settings.Default.ApplicationFirstRun = true;
             var savedChurchService = new SavedChurchService();
 
             var churches = savedChurchService.Get();
             Assert.Equal(new[] { "Kirkenavn 1", "Kirkenavn 2", "Kirkenavn 3", "Kirkenavn 4" }, churches.Select(x => x.Name));
-            Assert.False(ApplicationStateData.Default.ApplicationFirstRun);
+            Assert.False(Settings.Default.ApplicationFirstRun);
 
             churches[0].Name = "Sct. Peders";
             churches[0].Location = "localhost:10001";
             savedChurchService.Set(churches);
-            ApplicationStateData.Default.Reload();
+            Settings.Default.Reload();
 
             Assert.Equal(new[] { "Sct. Peders", "Kirkenavn 2", "Kirkenavn 3", "Kirkenavn 4" }, savedChurchService.Get().Select(x => x.Name));
             Assert.Equal("localhost:10001", savedChurchService.Get()[0].Location);

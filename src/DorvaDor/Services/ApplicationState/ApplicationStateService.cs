@@ -6,24 +6,24 @@ namespace DorvaDor.Services.ApplicationState
     {
         public string GetSelectedChurchName()
         {
-            return ApplicationStateData.Default.SelectedChurchName;
+            return Settings.Default.SelectedChurchName;
         }
 
         public void SetSelectedChurchName(string selected)
         {
-            ApplicationStateData.Default.SelectedChurchName = selected;
-            ApplicationStateData.Default.Save();
+            Settings.Default.SelectedChurchName = selected;
+            Settings.Default.Save();
         }
 
         public void SetSelectedChurchLocation(string selectedChurchLocation)
         {
-            ApplicationStateData.Default.SelectedChurchLocation = selectedChurchLocation;
-            ApplicationStateData.Default.Save();
+            Settings.Default.SelectedChurchLocation = selectedChurchLocation;
+            Settings.Default.Save();
         }
 
         public string GetSelectedChurchLocation()
         {
-            return ApplicationStateData.Default.SelectedChurchLocation;
+            return Settings.Default.SelectedChurchLocation;
         }
     }
 }

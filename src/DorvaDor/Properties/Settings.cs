@@ -2,9 +2,9 @@ using System.Configuration;
 
 namespace DorvaDor.Properties
 {
-    internal sealed class ApplicationStateData : ApplicationSettingsBase
+    internal sealed class Settings : ApplicationSettingsBase
     {
-        public static ApplicationStateData Default { get; } = (ApplicationStateData)Synchronized(new ApplicationStateData());
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
         [UserScopedSetting]
         public string SelectedChurchName
