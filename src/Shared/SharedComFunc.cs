@@ -592,9 +592,9 @@ namespace Shared
 
                 frames.AddRange(retFrames);
 
-                double y = ((double)numberOfBytesDownloaded / numberOfBytesToDownload) * 100;
+                double percentDone = ((double)numberOfBytesDownloaded / numberOfBytesToDownload) * 100;
 
-                progress((int)y);
+                progress((int)percentDone);
 
             } while (numberOfBytesDownloaded != numberOfBytesToDownload);
 

@@ -57,7 +57,7 @@ namespace XPortProtocolV2
         
     }
 
-    public class Enviroment2ControllerLogEntryV1 : ControllerLogEntryV1
+    public class Environment2ControllerLogEntryV1 : ControllerLogEntryV1
     {
         public string TemperaturSkib { get; set; }
         public string TemperaturKor { get; set; }
@@ -91,7 +91,7 @@ namespace XPortProtocolV2
             
         }
     }
-    public class EnviromentControllerLogEntryV1 : ControllerLogEntryV1
+    public class EnvironmentControllerLogEntryV1 : ControllerLogEntryV1
     {
         public string TemperaturSkib { get; set; }
         public string TemperaturKor { get; set; }

@@ -37,10 +37,10 @@ namespace XPortProtocolV2
         public List<ControllerLogEntryV1> Parse()
         {
             var list = new List<ControllerLogEntryV1>();
-            bool x = false;
+            bool startFound = false;
             do
             {
-                if (!x)
+                if (!startFound)
                 {
                     var end = false;
                     var data = Next(ref end);
@@ -49,7 +49,7 @@ namespace XPortProtocolV2
                     {
                         continue;
                     }
-                    x = true;
+                    startFound = true;
                 }
 
 
@@ -105,13 +105,13 @@ namespace XPortProtocolV2
 
                     arr.Add(nextData);
                 }
-                x = false;
+                startFound = false;
                 if ((sum == checksum))
                 {
                     // Temp
                     if (logid == 0)
                     {
-                        var controllerLogEntryV1Enviroment = new EnviromentControllerLogEntryV1
+                        var entry = new EnvironmentControllerLogEntryV1
                         {
                             Syncron = syncron,
                             CheckSum = checksum,
@@ -119,13 +119,13 @@ namespace XPortProtocolV2
                             LogId = logid,
                             Data = arr.ToArray(),
                         };
-                        controllerLogEntryV1Enviroment.Parse();
-                        list.Add(controllerLogEntryV1Enviroment);
+                        entry.Parse();
+                        list.Add(entry);
                     }
                     // State
                     else if (logid == 1)
                     {
-                        var controllerLogEntryV1Enviroment = new StateControllerLogEntryV1
+                        var entry = new StateControllerLogEntryV1
                         {
                             Syncron = syncron,
                             CheckSum = checksum,
@@ -133,14 +133,14 @@ namespace XPortProtocolV2
                             LogId = logid,
                             Data = arr.ToArray(),
                         };
-                        controllerLogEntryV1Enviroment.Parse();
-                        list.Add(controllerLogEntryV1Enviroment);
+                        entry.Parse();
+                        list.Add(entry);
 
                     }
                     // PowerUp
                     else if (logid == 2)
                     {
-                        var controllerLogEntryV1Enviroment = new PowerUpControllerLogEntryV1
+                        var entry = new PowerUpControllerLogEntryV1
                         {
                             Syncron = syncron,
                             CheckSum = checksum,
@@ -148,13 +148,13 @@ namespace XPortProtocolV2
                             LogId = logid,
                             Data = arr.ToArray(),
                         };
-                        controllerLogEntryV1Enviroment.Parse();
-                        list.Add(controllerLogEntryV1Enviroment);
+                        entry.Parse();
+                        list.Add(entry);
                     }
                     // Error
                     else if (logid == 3)
                     {
-                        var controllerLogEntryV1Enviroment = new ErrorControllerLogEntryV1
+                        var entry = new ErrorControllerLogEntryV1
                         {
                             Syncron = syncron,
                             CheckSum = checksum,
@@ -162,13 +162,13 @@ namespace XPortProtocolV2
                             LogId = logid,
                             Data = arr.ToArray(),
                         };
-                        controllerLogEntryV1Enviroment.Parse();
-                        list.Add(controllerLogEntryV1Enviroment);
+                        entry.Parse();
+                        list.Add(entry);
                     }
                     // SysMode
                     else if (logid == 4)
                     {
-                        var controllerLogEntryV1Enviroment = new SysModeControllerLogEntryV1
+                        var entry = new SysModeControllerLogEntryV1
                         {
                             Syncron = syncron,
                             CheckSum = checksum,
@@ -176,14 +176,14 @@ namespace XPortProtocolV2
                             LogId = logid,
                             Data = arr.ToArray(),
                         };
-                        controllerLogEntryV1Enviroment.Parse();
-                        list.Add(controllerLogEntryV1Enviroment);
+                        entry.Parse();
+                        list.Add(entry);
 
                     }
                     // Temp 2
                     else if (logid == 5)
                     {
-                        var controllerLogEntryV1Enviroment = new Enviroment2ControllerLogEntryV1
+                        var entry = new Environment2ControllerLogEntryV1
                         {
                             Syncron = syncron,
                             CheckSum = checksum,
@@ -191,8 +191,8 @@ namespace XPortProtocolV2
                             LogId = logid,
                             Data = arr.ToArray(),
                         };
-                        controllerLogEntryV1Enviroment.Parse();
-                        list.Add(controllerLogEntryV1Enviroment);
+                        entry.Parse();
+                        list.Add(entry);
 
                     }
                     

@@ -59,8 +59,8 @@ namespace XPortProtocolV2
                     break;
             }
 
-            var syssys = Next();
-            switch (syssys)
+            var sysmode = Next();
+            switch (sysmode)
             {
                 case 0:
                     SystemMode = "Off";

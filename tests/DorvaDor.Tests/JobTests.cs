@@ -44,7 +44,7 @@ namespace DorvaDor.Tests
             var regionManager = new RecordingRegionManager();
             var viewModel = new ChooseChurchViewModel(regionManager, savedChurchService, applicationStateService);
 
-            viewModel.OnNavigatedTo(new NavigationContext(new NavigationParameters { { "caurse", "in-use" } }));
+            viewModel.OnNavigatedTo(new NavigationContext(new NavigationParameters { { "cause", "in-use" } }));
             Assert.Equal(new[] { "Kirkenavn 1", "Kirkenavn 2", "Kirkenavn 3", "Kirkenavn 4" }, viewModel.Items.Select(x => x.Name));
             Assert.Equal("Kirkenavn 2", viewModel.SelectedItem.Name);
             Assert.Equal("Kontrollern er optaget. Prøv igen senere.", viewModel.Message);
@@ -313,7 +313,7 @@ namespace DorvaDor.Tests
         {
             using (var controller = new TestController())
             {
-                controller.Session.SetInterfaceVerison(17); // an older controller, whose replies the parsers don't read
+                controller.Session.SetInterfaceVersion(17); // an older controller, whose replies the parsers don't read
                 var socket = new CountingSocket(controller.Socket);
                 var viewModel = (INavigationAware)Activator.CreateInstance(screen, socket, controller.Session);
                 viewModel.OnNavigatedTo(NoParameters);
@@ -453,11 +453,11 @@ namespace DorvaDor.Tests
                 var entries = DownloadLog(comFunc);
                 Assert.Equal(41, entries.Count);
                 Assert.Equal("1", Assert.IsType<PowerUpControllerLogEntryV1>(entries[0]).BootNumber);
-                Assert.All(entries.Skip(1), x => Assert.Equal("18,5", Assert.IsType<Enviroment2ControllerLogEntryV1>(x).TemperaturSkib));
+                Assert.All(entries.Skip(1), x => Assert.Equal("18,5", Assert.IsType<Environment2ControllerLogEntryV1>(x).TemperaturSkib));
 
                 viewModel.ClearLogCommand.Execute(null);
                 comFunc.TemperatureRead(20);
-                Assert.IsType<Enviroment2ControllerLogEntryV1>(Assert.Single(DownloadLog(comFunc)));
+                Assert.IsType<Environment2ControllerLogEntryV1>(Assert.Single(DownloadLog(comFunc)));
 
                 controller.Socket.Close(); // the link is lost
                 var frames = new List<byte[]>();

@@ -201,7 +201,7 @@ namespace DorvaDor.Tests
             Assert.Equal(new[] { "Sct. Jørgens Kirke", "120", "8", "yes", "no", "tårn", "debug", "yes", "10" }, new[]
             {
                 reply[Key.ConfigurationKirkenavn], reply[Key.ConfigurationHeatingTime], reply[Key.ConfigurationPulseCountPlanovn],
-                reply[Key.ConfigurationUseExternalCalender], reply[Key.ConfigurationVentilationEnalbed], reply[Key.ConfigurationDisplaySelection],
+                reply[Key.ConfigurationUseExternalCalendar], reply[Key.ConfigurationVentilationEnabled], reply[Key.ConfigurationDisplaySelection],
                 reply[Key.ConfigurationMode], reply[Key.ConfigurationLogEnable], reply[Key.ConfigurationLogInterval]
             });
         }
@@ -286,10 +286,10 @@ namespace DorvaDor.Tests
 
             var entries = parser.Parse();
 
-            Assert.Equal(new[] { typeof(EnviromentControllerLogEntryV1), typeof(StateControllerLogEntryV1), typeof(PowerUpControllerLogEntryV1),
-                typeof(ErrorControllerLogEntryV1), typeof(SysModeControllerLogEntryV1), typeof(Enviroment2ControllerLogEntryV1) }, entries.Select(x => x.GetType()));
+            Assert.Equal(new[] { typeof(EnvironmentControllerLogEntryV1), typeof(StateControllerLogEntryV1), typeof(PowerUpControllerLogEntryV1),
+                typeof(ErrorControllerLogEntryV1), typeof(SysModeControllerLogEntryV1), typeof(Environment2ControllerLogEntryV1) }, entries.Select(x => x.GetType()));
             Assert.All(entries, x => Assert.Equal(new DateTime(1970, 1, 2, 1, 0, 0), x.Syncron));
-            var environment = (EnviromentControllerLogEntryV1)entries[0];
+            var environment = (EnvironmentControllerLogEntryV1)entries[0];
             Assert.Equal(("18,5", "Fejl", "-02,0", "86", "4"), (environment.TemperaturSkib, environment.TemperaturKor, environment.TemperaturUde, environment.RelativFugtighedUde, environment.Vindhastighed2));
             var state = (StateControllerLogEntryV1)entries[1];
             Assert.Equal(("Våbenhus", "Automatic", "Varme Høj", "21,5"), (state.Area, state.SystemControl, state.SystemMode, state.Ts));
@@ -297,7 +297,7 @@ namespace DorvaDor.Tests
             Assert.Equal(("3", "2"), (((ErrorControllerLogEntryV1)entries[3]).ErrorId, ((ErrorControllerLogEntryV1)entries[3]).Argument0));
             var sysMode = (SysModeControllerLogEntryV1)entries[4];
             Assert.Equal(("Varmehøj", "AUTO", "18,5"), (sysMode.SysMode, sysMode.SystemControl, sysMode.T));
-            var environment2 = (Enviroment2ControllerLogEntryV1)entries[5];
+            var environment2 = (Environment2ControllerLogEntryV1)entries[5];
             Assert.Equal(("03,9", "40", "3"), (environment2.TemperaturEkstern, environment2.RelativFugtighedEkstern, environment2.Vindhastighed1));
         }
     }

@@ -29,7 +29,7 @@ namespace DorvaDor.Tests
             _server.Start(0);
             Assert.True(Socket.Connect("127.0.0.1", _server.Port));
 
-            Session.SetInterfaceVerison(20);
+            Session.SetInterfaceVersion(20);
             Session.SetUserType(userType, userType.ToString());
         }
 

@@ -138,15 +138,15 @@ namespace DorvaDor.ViewModels
             var navigationParameters = navigationContext.Parameters;
             if (navigationParameters.Any())
             {
-                var caurse = navigationParameters.SingleOrDefault(x => x.Key == "caurse");
-                if (!caurse.IsDefault())
+                var cause = navigationParameters.SingleOrDefault(x => x.Key == "cause");
+                if (!cause.IsDefault())
                 {
-                    if ((string)caurse.Value == "in-use")
+                    if ((string)cause.Value == "in-use")
                     {
                         Message = "Kontrollern er optaget. Prøv igen senere.";
                     }
 
-                    if ((string)caurse.Value == "unreachable-ip")
+                    if ((string)cause.Value == "unreachable-ip")
                     {
                         Message = "Kontrollern du vil forbinde til svarer ikke.";
                     }

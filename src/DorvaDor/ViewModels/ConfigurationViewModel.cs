@@ -148,17 +148,17 @@ namespace DorvaDor.ViewModels
 
         private void Update()
         {
-            byte intefaceVersion = _sessionService.GetInterfaceVerison();
+            byte interfaceVersion = _sessionService.GetInterfaceVersion();
 
-            var values = _sharedComFunc.ConfigurationRead(intefaceVersion);
+            var values = _sharedComFunc.ConfigurationRead(interfaceVersion);
             try
             {
                 // generic
                 KirkeNavn = values[ProtocolPropertyNameEnum.ConfigurationKirkenavn];
                 HeatingTime = values[ProtocolPropertyNameEnum.ConfigurationHeatingTime];
                 BufferTime = values[ProtocolPropertyNameEnum.ConfigurationBuffertime];
-                UseExternalCalendarSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationUseExternalCalender] == "yes";
-                IsVentilationInstalledSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationVentilationEnalbed] == "yes";
+                UseExternalCalendarSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationUseExternalCalendar] == "yes";
+                IsVentilationInstalledSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationVentilationEnabled] == "yes";
                 IsLoggingEnabledSwitchOnOffState = values[ProtocolPropertyNameEnum.ConfigurationLogEnable] == "yes";
                 // pulse
                 PulseLength = values[ProtocolPropertyNameEnum.ConfigurationPulseCountSize];

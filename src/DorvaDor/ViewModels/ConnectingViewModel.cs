@@ -55,7 +55,7 @@ namespace DorvaDor.ViewModels
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     NavigationParameters navigationParameters = new NavigationParameters();
-                    navigationParameters.Add("caurse", "unreachable-ip");
+                    navigationParameters.Add("cause", "unreachable-ip");
                     _regionManager.RequestNavigate("ContentRegion", "ChooseChurchView", navigationParameters);
                     return;
                 });
@@ -64,21 +64,21 @@ namespace DorvaDor.ViewModels
             
             Thread.Sleep(500);
             _sharedComFunc = new SharedComFunc(_onDeviceSocket);
-            var test =
+            var interfaceVersionEntry =
                 _sharedComFunc.InterfaceVersionRead().SingleOrDefault(x =>
                     x.Key == ProtocolPropertyNameEnum.InterfaceVersion);
-            if (test.IsDefault())
+            if (interfaceVersionEntry.IsDefault())
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     NavigationParameters inUseParameters = new NavigationParameters();
-                    inUseParameters.Add("caurse", "in-use");
+                    inUseParameters.Add("cause", "in-use");
                     _regionManager.RequestNavigate("ContentRegion", "ChooseChurchView", inUseParameters);
                 });
                 return;
             }
-            var interfaceVersion = byte.Parse(test.Value);
-            _sessionService.SetInterfaceVerison(interfaceVersion);
+            var interfaceVersion = byte.Parse(interfaceVersionEntry.Value);
+            _sessionService.SetInterfaceVersion(interfaceVersion);
 
             if (!_sharedComFunc.InterfaceVersionWrite(new BuilderCmd111Dto()
                               {InterfaceInfo = AppConfig.ClientInterfaceVersion}))
@@ -87,13 +87,13 @@ namespace DorvaDor.ViewModels
                 {
                     NavigationParameters protocolParameters = new NavigationParameters();
                     protocolParameters.Add("why", "protocol-not-supported");
-                    protocolParameters.Add("interface_info", test.Value);
+                    protocolParameters.Add("interface_info", interfaceVersionEntry.Value);
                     _regionManager.RequestNavigate("ContentRegion", "FirstView", protocolParameters);
                 });
                 return;
             }
 
-            var version = _sessionService.GetInterfaceVerison();
+            var version = _sessionService.GetInterfaceVersion();
 
             var passwordRead = _sharedComFunc.PasswordRead(version);
             if (!passwordRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak)
@@ -102,7 +102,7 @@ namespace DorvaDor.ViewModels
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     NavigationParameters inUseParameters = new NavigationParameters();
-                    inUseParameters.Add("caurse", "in-use");
+                    inUseParameters.Add("cause", "in-use");
                     _regionManager.RequestNavigate("ContentRegion", "ChooseChurchView", inUseParameters);
                 });
                 return;

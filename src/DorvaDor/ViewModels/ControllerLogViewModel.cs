@@ -168,9 +168,9 @@ namespace DorvaDor.ViewModels
             this._sharedComFunc.DownloadControlWrite(new BuilderCmd107Dto() { ClearLog = true });
         }
 
-        private void ExportFormatAction(string choise)
+        private void ExportFormatAction(string choice)
         {
-            this._exportFormat = choise;
+            this._exportFormat = choice;
             this.CanExportData = true;
             ShowEasyLogOptions = this._exportFormat == "easylog";
         }
@@ -272,9 +272,9 @@ namespace DorvaDor.ViewModels
             lineNo = 1;
             foreach (ControllerLogEntryV1 log in this._logs)
             {
-                if (log.GetType() == typeof(EnviromentControllerLogEntryV1))
+                if (log.GetType() == typeof(EnvironmentControllerLogEntryV1))
                 {
-                    EnviromentControllerLogEntryV1 entry = (EnviromentControllerLogEntryV1)log;
+                    EnvironmentControllerLogEntryV1 entry = (EnvironmentControllerLogEntryV1)log;
                     if (type == "text")
                     {
                         sb.AppendLine(
@@ -402,9 +402,9 @@ namespace DorvaDor.ViewModels
                     }
                 }
 
-                if (log.GetType() == typeof(Enviroment2ControllerLogEntryV1))
+                if (log.GetType() == typeof(Environment2ControllerLogEntryV1))
                 {
-                    Enviroment2ControllerLogEntryV1 entry = (Enviroment2ControllerLogEntryV1)log;
+                    Environment2ControllerLogEntryV1 entry = (Environment2ControllerLogEntryV1)log;
                     if (type == "text")
                     {
                         sb.AppendLine(
@@ -485,7 +485,7 @@ namespace DorvaDor.ViewModels
 
             if (type == "easylog")
             {
-                if (typeof(T) == typeof(EnviromentControllerLogEntryV1))
+                if (typeof(T) == typeof(EnvironmentControllerLogEntryV1))
                 {
                     StringBuilder headerContent = new StringBuilder();
                     headerContent.Append($"{this._churchName},Time");
@@ -534,7 +534,7 @@ namespace DorvaDor.ViewModels
                     sb.Append(Environment.NewLine);
                 }
 
-                if (typeof(T) == typeof(Enviroment2ControllerLogEntryV1))
+                if (typeof(T) == typeof(Environment2ControllerLogEntryV1))
                 {
                     StringBuilder headerContent = new StringBuilder();
                     headerContent.Append($"{this._churchName},Time");
@@ -611,10 +611,10 @@ namespace DorvaDor.ViewModels
                 }
             }
 
-            if (typeof(T) == typeof(EnviromentControllerLogEntryV1))
+            if (typeof(T) == typeof(EnvironmentControllerLogEntryV1))
             {
                 int lineNo = 1;
-                foreach (EnviromentControllerLogEntryV1 log in this.GetLog<EnviromentControllerLogEntryV1>())
+                foreach (EnvironmentControllerLogEntryV1 log in this.GetLog<EnvironmentControllerLogEntryV1>())
                 {
                     if (type == "text")
                     {
@@ -677,10 +677,10 @@ namespace DorvaDor.ViewModels
                 }
             }
 
-            if (typeof(T) == typeof(Enviroment2ControllerLogEntryV1))
+            if (typeof(T) == typeof(Environment2ControllerLogEntryV1))
             {
                 int lineNo = 1;
-                foreach (Enviroment2ControllerLogEntryV1 log in this.GetLog<Enviroment2ControllerLogEntryV1>())
+                foreach (Environment2ControllerLogEntryV1 log in this.GetLog<Environment2ControllerLogEntryV1>())
                 {
                     if (type == "text")
                     {
@@ -761,66 +761,66 @@ namespace DorvaDor.ViewModels
         {
             #region Check ToLarge
 
-            int numberOfSelectedChanels = 0;
+            int numberOfSelectedChannels = 0;
 
             if (TemperaturSkibEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (TemperaturKorEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (TemperaturOrgelEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (TemperaturVåbenEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (TemperaturPlanEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (TemperaturUdeEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (TemperaturEksternEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (RelativFugtighedIndeEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (RelativFugtighedUdeEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
             if (RelativFugtighedEksternEasyLog)
             {
-                numberOfSelectedChanels++;
+                numberOfSelectedChannels++;
             }
 
-            if (numberOfSelectedChanels > 8)
+            if (numberOfSelectedChannels > 8)
             {
                 MessageBox.Show("Du har valgt for mange kanaler. Du kan max vælge 8.", "Fejl");
                 this._deleteLog = false;
                 return;
             }
 
-            numberOfSelectedChanels = 0;
+            numberOfSelectedChannels = 0;
 
             #endregion
 
@@ -831,15 +831,15 @@ namespace DorvaDor.ViewModels
             {
                 if (user == UserTypeEnum.Admin)
                 {
-                    if (this._sessionService.GetInterfaceVerison() > 19)
+                    if (this._sessionService.GetInterfaceVersion() > 19)
                     {
-                        var env = this.GetAndFormatLogAsType<Enviroment2ControllerLogEntryV1>(this._exportFormat);
+                        var env = this.GetAndFormatLogAsType<Environment2ControllerLogEntryV1>(this._exportFormat);
                         if (string.IsNullOrEmpty(env)) return;
                         this.SaveToFile(env, "txt");
                     }
                     else
                     {
-                        var env = this.GetAndFormatLogAsType<EnviromentControllerLogEntryV1>(this._exportFormat);
+                        var env = this.GetAndFormatLogAsType<EnvironmentControllerLogEntryV1>(this._exportFormat);
                         if (string.IsNullOrEmpty(env)) return;
                         this.SaveToFile(env, "txt");
                     }
@@ -855,9 +855,9 @@ namespace DorvaDor.ViewModels
             {
                 if (user == UserTypeEnum.Admin)
                 {
-                    this.SaveToFile(this._sessionService.GetInterfaceVerison() > 19
-                        ? this.GetAndFormatLogAsType<Enviroment2ControllerLogEntryV1>(this._exportFormat)
-                        : this.GetAndFormatLogAsType<EnviromentControllerLogEntryV1>(this._exportFormat), "csv");
+                    this.SaveToFile(this._sessionService.GetInterfaceVersion() > 19
+                        ? this.GetAndFormatLogAsType<Environment2ControllerLogEntryV1>(this._exportFormat)
+                        : this.GetAndFormatLogAsType<EnvironmentControllerLogEntryV1>(this._exportFormat), "csv");
                 }
                 else if (user == UserTypeEnum.SysAdmin || user == UserTypeEnum.God)
                 {
@@ -914,7 +914,7 @@ namespace DorvaDor.ViewModels
             
             this.Message = "Henter data. Vent venligst...";
 
-            var awaitSync = new AwaitSyncOpperation();
+            var awaitSync = new AwaitSyncOperation();
             await awaitSync.Execute(() =>
             {
                 var arrayByteData = new List<byte[]>();
@@ -978,7 +978,7 @@ namespace DorvaDor.ViewModels
 
                 this.Message = "Data blev hentet.";
 
-                var loginParser = new LogParser();
+                var logParser = new LogParser();
                 var dataToParse = new List<byte>();
 
                 foreach (var item in arrayByteData)
@@ -986,8 +986,8 @@ namespace DorvaDor.ViewModels
                     dataToParse.AddRange(item);
                 }
 
-                loginParser.SetData(dataToParse.ToArray());
-                this._logs = loginParser.Parse();
+                logParser.SetData(dataToParse.ToArray());
+                this._logs = logParser.Parse();
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -1014,7 +1014,7 @@ namespace DorvaDor.ViewModels
             this.ClearLogVisible = false;
             this.ShowWarningAboutAutoDeleteLogAfterDownload = false;
 
-            var interfaceVersion = this._sessionService.GetInterfaceVerison();
+            var interfaceVersion = this._sessionService.GetInterfaceVersion();
             var data = this._sharedComFunc.ConfigurationRead(interfaceVersion);
 
             if (data.ContainsKey(ProtocolPropertyNameEnum.ConfigurationKirkenavn))
@@ -1032,7 +1032,7 @@ namespace DorvaDor.ViewModels
                 this.ShowWarningAboutAutoDeleteLogAfterDownload = true;
             }
 
-            this.IsEnabledDueToPidVersion = this._sessionService.GetInterfaceVerison() > 19;
+            this.IsEnabledDueToPidVersion = this._sessionService.GetInterfaceVersion() > 19;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace DorvaDor.ViewModels
 {
     public class EditChurchViewModel : BindableBase, INavigationAware
     {
-        private SavedChurchEntry _orginal;
+        private SavedChurchEntry _original;
         private string _name;
         private string _location;
         private IRegionManager _regionManager;
@@ -48,7 +48,7 @@ namespace DorvaDor.ViewModels
 
             foreach (var c in items)
             {
-                if (c.Name == _orginal.Name && c.Location == _orginal.Location)
+                if (c.Name == _original.Name && c.Location == _original.Location)
                 {
                     c.Name = Name;
                     c.Location = Location;
@@ -68,7 +68,7 @@ namespace DorvaDor.ViewModels
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             var setting = (SavedChurchEntry)navigationContext.Parameters["SavedChurchEntry"]; 
-            _orginal = new SavedChurchEntry{Name = setting.Name, Location = setting.Location};
+            _original = new SavedChurchEntry{Name = setting.Name, Location = setting.Location};
 
             Name = setting.Name; 
             Location = setting.Location;

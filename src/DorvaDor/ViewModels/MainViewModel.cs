@@ -118,20 +118,20 @@ namespace DorvaDor.ViewModels
            
 
             MenuList.Clear();
-            var interfaceVerison = _sessionService.GetInterfaceVerison();
-            var configRead = _sharedComFunc.ConfigurationRead(interfaceVerison);
+            var interfaceVersion = _sessionService.GetInterfaceVersion();
+            var configRead = _sharedComFunc.ConfigurationRead(interfaceVersion);
 
-            var blockControllerLog = false;
+            var controllerLogEnabled = false;
             try
             {
-                blockControllerLog = (configRead[ProtocolPropertyNameEnum.ConfigurationLogEnable] == "yes");
+                controllerLogEnabled = (configRead[ProtocolPropertyNameEnum.ConfigurationLogEnable] == "yes");
             } catch (Exception e){} 
 
 
             var userType = _sessionService.GetUserType();
 
 
-            var setLogFile = false;
+            var logMenuAdded = false;
             if (userType >= UserTypeEnum.Admin)
             {
                 MenuList.Add(new MenuItem { MenuText = "Systemtid", Url = "SystemTimeView" });
@@ -142,10 +142,10 @@ namespace DorvaDor.ViewModels
                     MenuList.Add(new MenuItem { MenuText = "Adgangskoder", Url = "PasswordsView" });   
                 }
 
-                if (blockControllerLog)
+                if (controllerLogEnabled)
                 {
                     MenuList.Add(new MenuItem { MenuText = "Log", Url = "ControllerLogView" });
-                    setLogFile = true;
+                    logMenuAdded = true;
                 }
             }
 
@@ -155,7 +155,7 @@ namespace DorvaDor.ViewModels
                 MenuList.Add(new MenuItem { MenuText = "Moduler", Url = "ModuleView" });
                 MenuList.Add(new MenuItem { MenuText = "Adgangskoder", Url = "PasswordsView" });
 
-                if (!setLogFile)
+                if (!logMenuAdded)
                 {
                     MenuList.Add(new MenuItem { MenuText = "Log", Url = "ControllerLogView" });  
                 }

@@ -119,9 +119,9 @@ namespace DorvaDor.ViewModels
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            var interfaceVerison = _sessionService.GetInterfaceVerison();
+            var interfaceVersion = _sessionService.GetInterfaceVersion();
 
-            var modulesRead = _sharedComFunc.ModulesRead(interfaceVerison);
+            var modulesRead = _sharedComFunc.ModulesRead(interfaceVersion);
 
             if (!modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) ||
                 modulesRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))

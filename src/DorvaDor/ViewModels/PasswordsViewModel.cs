@@ -175,7 +175,7 @@ namespace DorvaDor.ViewModels
         #region INavigationMethods
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            byte interfaceVersion = this._sessionService.GetInterfaceVerison();
+            byte interfaceVersion = this._sessionService.GetInterfaceVersion();
 
             var values = this._sharedComFunc.PasswordRead(interfaceVersion);
 

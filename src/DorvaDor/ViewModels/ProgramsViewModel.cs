@@ -264,15 +264,15 @@ namespace DorvaDor.ViewModels
                     }
                 });
 
-                var interfaceVerison = _sessionService.GetInterfaceVerison();
+                var interfaceVersion = _sessionService.GetInterfaceVersion();
 
-                var resultConfigurationRead = _sharedComFunc.ConfigurationRead(interfaceVerison);
+                var resultConfigurationRead = _sharedComFunc.ConfigurationRead(interfaceVersion);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    CalendarAllowUserChange = resultConfigurationRead[ProtocolPropertyNameEnum.ConfigurationUseExternalCalender] == "no";
+                    CalendarAllowUserChange = resultConfigurationRead[ProtocolPropertyNameEnum.ConfigurationUseExternalCalendar] == "no";
                 });
 
-                var resultTimersRead = _sharedComFunc.TimersRead(interfaceVerison);
+                var resultTimersRead = _sharedComFunc.TimersRead(interfaceVersion);
                 if (!resultTimersRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) ||
                     resultTimersRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
                 {

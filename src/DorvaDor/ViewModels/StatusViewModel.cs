@@ -159,7 +159,7 @@ namespace DorvaDor.ViewModels
 
         private void Update()
         {
-            var protocolVersion = _sessionService.GetInterfaceVerison();
+            var protocolVersion = _sessionService.GetInterfaceVersion();
             var resultStatusRead = _sharedComFunc.StatusRead(protocolVersion);
             if (!resultStatusRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak)
                 || resultStatusRead.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError)) return;
@@ -191,7 +191,7 @@ namespace DorvaDor.ViewModels
                 }
                 else
                 {
-                    IsVentilationInstalled = resultConfigurationRead[ProtocolPropertyNameEnum.ConfigurationVentilationEnalbed] == "yes";
+                    IsVentilationInstalled = resultConfigurationRead[ProtocolPropertyNameEnum.ConfigurationVentilationEnabled] == "yes";
                 }
             }
             catch (Exception)

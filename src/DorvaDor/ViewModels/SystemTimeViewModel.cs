@@ -127,12 +127,12 @@ namespace DorvaDor.ViewModels
             set { SetProperty(ref _setTimeAsString, value); }
         }
 
-        private string _messasge;
+        private string _message;
 
         public string Message
         {
-            get { return _messasge; }
-            set { SetProperty(ref _messasge, value); }
+            get { return _message; }
+            set { SetProperty(ref _message, value); }
         }
 
         private readonly SharedComFunc _sharedComFunc;
@@ -166,7 +166,7 @@ namespace DorvaDor.ViewModels
 
         private void Update()
         {
-            byte curIFVersion = _sessionService.GetInterfaceVerison();
+            byte curIFVersion = _sessionService.GetInterfaceVersion();
             Dictionary<ProtocolPropertyNameEnum, string> results = _sharedComFunc.SystemTimeRead(curIFVersion);
             if (!results.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameAckNak) || results.Any(x => x.Key == ProtocolPropertyNameEnum.ProtocolFrameError))
             {

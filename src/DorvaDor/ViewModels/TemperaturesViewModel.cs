@@ -336,7 +336,7 @@ namespace DorvaDor.ViewModels
 
         private void Update()
         {
-            byte interfaceVersion = _sessionService.GetInterfaceVerison();
+            byte interfaceVersion = _sessionService.GetInterfaceVersion();
 
             if (interfaceVersion >= 18 && !_labelSet)
             {

@@ -6,16 +6,16 @@ namespace XPortProtocolV2.Cmd1XX
     {
         public byte[] Build(BuilderCmdBaseDto dto)
         {
-            var data = (BuilderCmd100Dto) dto;
+            var typedDto = (BuilderCmd100Dto) dto;
 
-            var data2 = new List<byte>();
-            data2.Add((byte)(data.TermostatSkib*10)); // Achtung here a multiplier is needed
-            data2.Add((byte)(data.TermostatKor*10));
-            data2.Add((byte)(data.TermostatOrgel * 10));
-            data2.Add((byte)(data.TermostatVåbenhus * 10));
-            data2.Add((byte)(data.TermostatGrundvarme * 10));
+            var bytes = new List<byte>();
+            bytes.Add((byte)(typedDto.TermostatSkib*10)); // Achtung here a multiplier is needed
+            bytes.Add((byte)(typedDto.TermostatKor*10));
+            bytes.Add((byte)(typedDto.TermostatOrgel * 10));
+            bytes.Add((byte)(typedDto.TermostatVåbenhus * 10));
+            bytes.Add((byte)(typedDto.TermostatGrundvarme * 10));
             
-            return data2.ToArray();
+            return bytes.ToArray();
         }
     }
 

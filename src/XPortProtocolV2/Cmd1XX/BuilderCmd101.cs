@@ -7,24 +7,24 @@ namespace XPortProtocolV2.Cmd1XX
     {
         public byte[] Build(BuilderCmdBaseDto dto)
         {
-            var data1 = (BuilderCmd101Dto) dto;
+            var typedDto = (BuilderCmd101Dto) dto;
 
-            var data2 = new List<byte>();
+            var bytes = new List<byte>();
 
-            var minute = data1.SystemTime.Minute;
-            var hour = data1.SystemTime.Hour;
-            var day = data1.SystemTime.Date.Day;
-            var month = (byte)(data1.SystemTime.Date.Month - 1);
-            var year = (byte)((data1.SystemTime.Date.Year + 100) - 2000);
+            var minute = typedDto.SystemTime.Minute;
+            var hour = typedDto.SystemTime.Hour;
+            var day = typedDto.SystemTime.Date.Day;
+            var month = (byte)(typedDto.SystemTime.Date.Month - 1);
+            var year = (byte)((typedDto.SystemTime.Date.Year + 100) - 2000);
 
 
-            data2.Add((byte)minute);
-            data2.Add((byte)hour);
-            data2.Add((byte)day);
-            data2.Add((byte)month); // Minus 1 way....
-            data2.Add((byte)year);
+            bytes.Add((byte)minute);
+            bytes.Add((byte)hour);
+            bytes.Add((byte)day);
+            bytes.Add((byte)month); // Minus 1 way....
+            bytes.Add((byte)year);
                         
-            return data2.ToArray();
+            return bytes.ToArray();
         }
     }
 

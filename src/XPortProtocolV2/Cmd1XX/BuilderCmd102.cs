@@ -14,21 +14,21 @@ namespace XPortProtocolV2.Cmd1XX
 
         public byte[] Build(BuilderCmdBaseDto  dto)
         {
-            var data = (BuilderCmd102Dto)dto;
+            var typedDto = (BuilderCmd102Dto)dto;
 
-            var data2 = new List<byte>();
+            var bytes = new List<byte>();
 
             var status1 = new Byte[1];
 
-            if (data.Anlæg == BuilderCmd102Dto.TændSlukEnum.Tænd)
+            if (typedDto.Anlæg == BuilderCmd102Dto.TændSlukEnum.Tænd)
             {
                 status1.SetBit(StatusAnlægIndex, true);
             }
-            if (data.HøjLavEffekt == BuilderCmd102Dto.EffektEnum.Høj)
+            if (typedDto.HøjLavEffekt == BuilderCmd102Dto.EffektEnum.Høj)
             {
                 status1.SetBit(StatusEffektIndex, true);
             }
-            if (data.Udluftning == BuilderCmd102Dto.TændSlukEnum.Tænd)
+            if (typedDto.Udluftning == BuilderCmd102Dto.TændSlukEnum.Tænd)
             {
                 status1.SetBit(StatusUdluftningIndex, true);
             }
@@ -36,7 +36,7 @@ namespace XPortProtocolV2.Cmd1XX
             {
                 status1.SetBit(StatusUdluftningIndex, false);
             }
-            if (data.Orgel == BuilderCmd102Dto.TændSlukEnum.Tænd)
+            if (typedDto.Orgel == BuilderCmd102Dto.TændSlukEnum.Tænd)
             {
                 status1.SetBit(StatusOrgelIndex, true);
             }
@@ -44,7 +44,7 @@ namespace XPortProtocolV2.Cmd1XX
             {
                 status1.SetBit(StatusOrgelIndex, false);
             }
-            if (data.Grundvarme == BuilderCmd102Dto.TændSlukEnum.Tænd)
+            if (typedDto.Grundvarme == BuilderCmd102Dto.TændSlukEnum.Tænd)
             {
                 status1.SetBit(StatusGrundvarmeIndex, true);
             }
@@ -54,10 +54,10 @@ namespace XPortProtocolV2.Cmd1XX
             }
 
 
-            data2.Add(status1[0]);
+            bytes.Add(status1[0]);
             
 
-            return data2.ToArray();
+            return bytes.ToArray();
         }
     }
 

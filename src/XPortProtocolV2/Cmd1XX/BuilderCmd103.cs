@@ -6,55 +6,55 @@ namespace XPortProtocolV2.Cmd1XX
     {
         public byte[] Build(BuilderCmdBaseDto dto)
         {
-            var data = (BuilderCmd103Dto)dto;
+            var typedDto = (BuilderCmd103Dto)dto;
 
-            var data2 = new List<byte>();
-            data2.Add((byte)data.Timer1State);
-            data2.Add(data.Timer1StartHour);
-            data2.Add(data.Timer1StartMinutes);
-            data2.Add(data.Timer1StopHour);
-            data2.Add(data.Timer1StopMinutes);
-            data2.Add(data.Timer1Day);
-            data2.Add((byte)(data.Timer1Month - 1));
-            data2.Add((byte)((data.Timer1Year + 100) - 2000));
+            var bytes = new List<byte>();
+            bytes.Add((byte)typedDto.Timer1State);
+            bytes.Add(typedDto.Timer1StartHour);
+            bytes.Add(typedDto.Timer1StartMinutes);
+            bytes.Add(typedDto.Timer1StopHour);
+            bytes.Add(typedDto.Timer1StopMinutes);
+            bytes.Add(typedDto.Timer1Day);
+            bytes.Add((byte)(typedDto.Timer1Month - 1));
+            bytes.Add((byte)((typedDto.Timer1Year + 100) - 2000));
 
-            data2.Add((byte)data.Timer2State);
-            data2.Add(data.Timer2StartHour);
-            data2.Add(data.Timer2StartMinutes);
-            data2.Add(data.Timer2StopHour);
-            data2.Add(data.Timer2StopMinutes);
-            data2.Add(data.Timer2Day);
-            data2.Add((byte)(data.Timer2Month - 1));
-            data2.Add((byte)((data.Timer2Year + 100) - 2000));
+            bytes.Add((byte)typedDto.Timer2State);
+            bytes.Add(typedDto.Timer2StartHour);
+            bytes.Add(typedDto.Timer2StartMinutes);
+            bytes.Add(typedDto.Timer2StopHour);
+            bytes.Add(typedDto.Timer2StopMinutes);
+            bytes.Add(typedDto.Timer2Day);
+            bytes.Add((byte)(typedDto.Timer2Month - 1));
+            bytes.Add((byte)((typedDto.Timer2Year + 100) - 2000));
 
-            data2.Add((byte)data.Timer3State);
-            data2.Add(data.Timer3StartHour);
-            data2.Add(data.Timer3StartMinutes);
-            data2.Add(data.Timer3StopHour);
-            data2.Add(data.Timer3StopMinutes);
-            data2.Add(data.Timer3Day);
-            data2.Add((byte)(data.Timer3Month - 1));
-            data2.Add((byte)((data.Timer3Year + 100) - 2000));
+            bytes.Add((byte)typedDto.Timer3State);
+            bytes.Add(typedDto.Timer3StartHour);
+            bytes.Add(typedDto.Timer3StartMinutes);
+            bytes.Add(typedDto.Timer3StopHour);
+            bytes.Add(typedDto.Timer3StopMinutes);
+            bytes.Add(typedDto.Timer3Day);
+            bytes.Add((byte)(typedDto.Timer3Month - 1));
+            bytes.Add((byte)((typedDto.Timer3Year + 100) - 2000));
 
-            data2.Add((byte)data.Timer4State);
-            data2.Add(data.Timer4StartHour);
-            data2.Add(data.Timer4StartMinutes);
-            data2.Add(data.Timer4StopHour);
-            data2.Add(data.Timer4StopMinutes);
-            data2.Add(data.Timer4Day);
-            data2.Add((byte)(data.Timer4Month - 1));
-            data2.Add((byte)((data.Timer4Year + 100) - 2000));
+            bytes.Add((byte)typedDto.Timer4State);
+            bytes.Add(typedDto.Timer4StartHour);
+            bytes.Add(typedDto.Timer4StartMinutes);
+            bytes.Add(typedDto.Timer4StopHour);
+            bytes.Add(typedDto.Timer4StopMinutes);
+            bytes.Add(typedDto.Timer4Day);
+            bytes.Add((byte)(typedDto.Timer4Month - 1));
+            bytes.Add((byte)((typedDto.Timer4Year + 100) - 2000));
 
-            data2.Add((byte)data.Timer5State);
-            data2.Add(data.Timer5StartHour);
-            data2.Add(data.Timer5StartMinutes);
-            data2.Add(data.Timer5StopHour);
-            data2.Add(data.Timer5StopMinutes);
-            data2.Add(data.Timer5Day);
-            data2.Add((byte)(data.Timer5Month - 1));
-            data2.Add((byte)((data.Timer5Year + 100) - 2000));
+            bytes.Add((byte)typedDto.Timer5State);
+            bytes.Add(typedDto.Timer5StartHour);
+            bytes.Add(typedDto.Timer5StartMinutes);
+            bytes.Add(typedDto.Timer5StopHour);
+            bytes.Add(typedDto.Timer5StopMinutes);
+            bytes.Add(typedDto.Timer5Day);
+            bytes.Add((byte)(typedDto.Timer5Month - 1));
+            bytes.Add((byte)((typedDto.Timer5Year + 100) - 2000));
 
-            return data2.ToArray();
+            return bytes.ToArray();
         }
     }
 }

@@ -30,10 +30,10 @@ namespace XPortProtocolV2.Cmd2XX {
                 Result.Add(ProtocolPropertyNameEnum.ConfigurationPulseCountPlanovn, Str);
                 Uint8 = Next1();
                 Str = (Uint8 != 0) ? "yes" : "no";
-                Result.Add(ProtocolPropertyNameEnum.ConfigurationUseExternalCalender, Str);
+                Result.Add(ProtocolPropertyNameEnum.ConfigurationUseExternalCalendar, Str);
                 Uint8 = Next1();
                 Str = (Uint8 != 0) ? "yes" : "no";
-                Result.Add(ProtocolPropertyNameEnum.ConfigurationVentilationEnalbed, Str);
+                Result.Add(ProtocolPropertyNameEnum.ConfigurationVentilationEnabled, Str);
                 Uint8 = Next1();
                 Str = (Uint8 != 0) ? "tårn" : "våbenhus";
                 Result.Add(ProtocolPropertyNameEnum.ConfigurationDisplaySelection, Str);

@@ -10,8 +10,8 @@ namespace DorvaDor.Services.SavedChurch
 
             if (Properties.Settings.Default.ApplicationFirstRun)
             {
-                List<SavedChurchEntry> ns = new List<SavedChurchEntry> { new SavedChurchEntry { Name = "Kirkenavn 1", Location = "Addresse 1" }, new SavedChurchEntry { Name = "Kirkenavn 2", Location = "Addresse 2" }, new SavedChurchEntry { Name = "Kirkenavn 3", Location = "Addresse 3" }, new SavedChurchEntry { Name = "Kirkenavn 4", Location = "Addresse 4" } };
-                Set(ns.ToArray());
+                List<SavedChurchEntry> defaultEntries = new List<SavedChurchEntry> { new SavedChurchEntry { Name = "Kirkenavn 1", Location = "Addresse 1" }, new SavedChurchEntry { Name = "Kirkenavn 2", Location = "Addresse 2" }, new SavedChurchEntry { Name = "Kirkenavn 3", Location = "Addresse 3" }, new SavedChurchEntry { Name = "Kirkenavn 4", Location = "Addresse 4" } };
+                Set(defaultEntries.ToArray());
             }
 
             entries.Add(new SavedChurchEntry { Name = Properties.Settings.Default.SavedChurch1Name, Location = Properties.Settings.Default.SavedChurch1Location});

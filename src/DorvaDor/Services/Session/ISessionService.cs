@@ -2,15 +2,15 @@ namespace DorvaDor.Services.Session
 {
     public interface ISessionService
     {
-        void SetUserType(UserTypeEnum userType,string frindlyUserType);
+        void SetUserType(UserTypeEnum userType,string friendlyUserType);
 
         UserTypeEnum GetUserType();
 
-        string GetFrindlyUserType();
+        string GetFriendlyUserType();
 
-        void SetInterfaceVerison(byte interfaceVersion);
+        void SetInterfaceVersion(byte interfaceVersion);
 
-        byte GetInterfaceVerison();
+        byte GetInterfaceVersion();
 
         void Reset();
     }

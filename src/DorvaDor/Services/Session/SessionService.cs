@@ -3,16 +3,16 @@ namespace DorvaDor.Services.Session
     public class SessionService : ISessionService
     {
         private UserTypeEnum _userType;
-        private string _userFrindlyType;
+        private string _userFriendlyType;
         private byte _interfaceVersion;
         public SessionService()
         {
         }
 
-        public void SetUserType(UserTypeEnum userType, string userFrindlyType)
+        public void SetUserType(UserTypeEnum userType, string userFriendlyType)
         {
             _userType = userType;
-            _userFrindlyType = userFrindlyType;
+            _userFriendlyType = userFriendlyType;
         }
 
         public UserTypeEnum GetUserType()
@@ -20,19 +20,19 @@ namespace DorvaDor.Services.Session
             return _userType;
         }
 
-        public string GetFrindlyUserType() => _userFrindlyType;
+        public string GetFriendlyUserType() => _userFriendlyType;
 
-        public void SetInterfaceVerison(byte interfaceVersion)
+        public void SetInterfaceVersion(byte interfaceVersion)
         {
             _interfaceVersion = interfaceVersion;
         }
 
-        public byte GetInterfaceVerison() => _interfaceVersion;
+        public byte GetInterfaceVersion() => _interfaceVersion;
         
         public void Reset()
         {
             _userType = UserTypeEnum.None;
-            _userFrindlyType = "";
+            _userFriendlyType = "";
             _interfaceVersion = 0;
         }
     }

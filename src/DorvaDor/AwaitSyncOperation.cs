@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace DorvaDor
 {
-    public class AwaitSyncOpperation
+    public class AwaitSyncOperation
     {
         public Task Execute(Action action)
         {
