@@ -29,7 +29,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> termo = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(protocolVersion, 200);
+                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadTemperature);
             }
             catch (Exception ex)
             {
@@ -57,7 +57,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> systemTime = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(protocolVersion, 201);
+                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadSystemTime);
             }
             catch (Exception ex)
             {
@@ -77,7 +77,7 @@ namespace Shared
             try
             {
                 Dictionary<ProtocolPropertyNameEnum, string> temp;
-                temp = ReadWithRetry(protocolVersion, 203);
+                temp = ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadTimer1);
                 foreach (var item in temp)
                 {
                     if (item.Key != ProtocolPropertyNameEnum.ProtocolFrameAckNak)
@@ -86,7 +86,7 @@ namespace Shared
                     }
                 }
 
-                temp = ReadWithRetry(protocolVersion, 206);
+                temp = ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadTimer2);
                 foreach (var item in temp)
                 {
                     if (item.Key != ProtocolPropertyNameEnum.ProtocolFrameAckNak)
@@ -127,7 +127,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> password = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(protocolVersion, 204);
+                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadPassword);
             }
             catch (Exception ex)
             {
@@ -153,7 +153,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> configuration = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(protocolVersion, 205);
+                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadConfiguration);
             }
             catch (Exception ex)
             {
@@ -178,7 +178,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> status = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(protocolVersion, 202);
+                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadStatus);
             }
             catch (Exception ex)
             {
@@ -203,7 +203,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> modules = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-               return ReadWithRetry(protocolVersion, 207);
+               return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadModules);
             }
             catch (Exception ex)
             {
@@ -229,7 +229,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> interfaceVersion = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(0, 211);
+                return ReadWithRetry(0, (byte)CommandIdEnum.ReadInterfaceInfo);
             }
             catch (Exception ex)
             {
@@ -256,7 +256,7 @@ namespace Shared
             Dictionary<ProtocolPropertyNameEnum, string> sensorLabel = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
-                return ReadWithRetry(protocolVersion, 213);
+                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadSensorLabel);
             }
             catch (Exception ex)
             {
@@ -432,7 +432,7 @@ namespace Shared
         {
             wNumberOfBytesToDownload = 0;
             ProtocolFraming framing = new ProtocolFraming();
-            byte[] frame = framing.Encode(210, new byte[] { });
+            byte[] frame = framing.Encode((byte)CommandIdEnum.ReadService, new byte[] { });
             _onDeviceSocket.Send(frame);
 
             byte[] rxBuffer = new byte[7];
@@ -500,7 +500,7 @@ namespace Shared
         private bool SendRequestForTestLog()
         {
             ProtocolFraming framing = new ProtocolFraming();
-            byte[] frame = framing.Encode(211, new byte[] { });
+            byte[] frame = framing.Encode((byte)CommandIdEnum.ReadInterfaceInfo, new byte[] { });
             _onDeviceSocket.Send(frame);
 
             return true;
@@ -533,7 +533,7 @@ namespace Shared
         {
             wNumberOfBytesToDownload = 0;
             ProtocolFraming framing = new ProtocolFraming();
-            byte[] frame = framing.Encode(208, new byte[] { });
+            byte[] frame = framing.Encode((byte)CommandIdEnum.ReadDownloadInfo, new byte[] { });
             _onDeviceSocket.Send(frame);
 
             byte[] rxBuffer = new byte[7];
@@ -604,7 +604,7 @@ namespace Shared
         private bool SendRequestForLog()
         {
             ProtocolFraming framing = new ProtocolFraming();
-            byte[] frame = framing.Encode(209, new byte[] { });
+            byte[] frame = framing.Encode((byte)CommandIdEnum.DownloadLogData, new byte[] { });
             _onDeviceSocket.Send(frame);
 
             return true;

@@ -16,11 +16,11 @@ namespace XPortProtocolV2
             {
                 var result = new Dictionary<ProtocolPropertyNameEnum, string>();
                 
-                if (cmd == 6)
+                if (cmd == (byte)CommandIdEnum.Ack)
                 {
                     result.Add(ProtocolPropertyNameEnum.Ack, "ack");
                 }
-                else if (cmd == 21)
+                else if (cmd == (byte)CommandIdEnum.Nack)
                 {
                     result.Add(ProtocolPropertyNameEnum.Nack, "nack");
                 }

@@ -7,39 +7,39 @@ namespace XPortProtocolV2
         public Dictionary<ProtocolPropertyNameEnum, string> Parse(byte protocolVersion, byte cmd, byte[] arr)
         {
             IReadCommand iReadCommand = null;
-            switch (cmd)
+            switch ((CommandIdEnum)cmd)
             {
-                case 200:
+                case CommandIdEnum.ReadTemperature:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd200();
                     break;
-                case 201:
+                case CommandIdEnum.ReadSystemTime:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd201();
                     break;
-                case 202:
+                case CommandIdEnum.ReadStatus:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd202();
                     break;
-                case 203:
+                case CommandIdEnum.ReadTimer1:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd203();
                     break;
-                case 204:
+                case CommandIdEnum.ReadPassword:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd204();
                     break;
-                case 205:
+                case CommandIdEnum.ReadConfiguration:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd205();
                     break;
-                case 206:
+                case CommandIdEnum.ReadTimer2:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd206();
                     break;
-                case 207:
+                case CommandIdEnum.ReadModules:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd207();
                     break;
-                case 210:
+                case CommandIdEnum.ReadService:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd210();
                     break;
-                case 211:
+                case CommandIdEnum.ReadInterfaceInfo:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd211();
                     break;
-                case 213:
+                case CommandIdEnum.ReadSensorLabel:
                     iReadCommand = new XPortProtocolV2.Cmd2XX.ParserCmd213();
                     break;
                 default:

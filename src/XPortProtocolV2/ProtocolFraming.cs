@@ -24,7 +24,7 @@ namespace XPortProtocolV2
         {
             var ret = new List<byte>()
             {
-                {0x02},
+                {START_OF_FRAME},
                 {command},
                 {(byte) data.Length}
             };
@@ -35,7 +35,7 @@ namespace XPortProtocolV2
                 checkSum += data[i];
 
             ret.Add(checkSum);
-            ret.Add(0x03);
+            ret.Add(END_OF_FRAME);
             return ret.ToArray();
         }
         private byte[] _stream;
@@ -111,16 +111,16 @@ namespace XPortProtocolV2
             _buffer.AddRange(frameBytes);
 
             //Vent til der ER 5 bytes i bufferen
-            if (_buffer.Count >= 5)
+            if (_buffer.Count >= AdditionalProtocolBytes)
             {
                 //Whiles the stream short, or doesent start with 0x02, remove first byte
-                while (_buffer.Count >= 5 && _buffer[0] != 0x02)
+                while (_buffer.Count >= AdditionalProtocolBytes && _buffer[0] != START_OF_FRAME)
                 {
                     _buffer.RemoveAt(0);
-                    if (_buffer.Count < 5) return false;
+                    if (_buffer.Count < AdditionalProtocolBytes) return false;
                 }
 
-                if (_buffer[0] != 0x02)
+                if (_buffer[0] != START_OF_FRAME)
                     return false;
 
                 byte aplLen = _buffer[0x02];
@@ -148,7 +148,7 @@ namespace XPortProtocolV2
 
             }
 
-            if (_buffer.Count >= 5)
+            if (_buffer.Count >= AdditionalProtocolBytes)
             {
                 cmd = _buffer[0x01];
                 byte aplLen = _buffer[0x02];
