@@ -26,7 +26,6 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> TemperatureRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> termo = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadTemperature);
@@ -35,7 +34,7 @@ namespace Shared
             {
             }
 
-            return termo;
+            return new Dictionary<ProtocolPropertyNameEnum, string>();
         }
 
 
@@ -54,7 +53,6 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> SystemTimeRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> systemTime = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadSystemTime);
@@ -63,7 +61,7 @@ namespace Shared
             {
             }
 
-            return systemTime;
+            return new Dictionary<ProtocolPropertyNameEnum, string>();
         }
 
         public bool SystemTimeWrite(Cmd1XX.BuilderCmd101Dto dto)
@@ -124,14 +122,13 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> PasswordRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> password = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadPassword);
             }
             catch (Exception ex)
             {
-                return password;
+                return new Dictionary<ProtocolPropertyNameEnum, string>();
             }
         }
 
@@ -150,14 +147,13 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> ConfigurationRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> configuration = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadConfiguration);
             }
             catch (Exception ex)
             {
-                return configuration;
+                return new Dictionary<ProtocolPropertyNameEnum, string>();
             }
         }
 
@@ -175,7 +171,6 @@ namespace Shared
         }
         public Dictionary<ProtocolPropertyNameEnum, string> StatusRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> status = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadStatus);
@@ -183,7 +178,7 @@ namespace Shared
             catch (Exception ex)
             {
             }
-            return status;
+            return new Dictionary<ProtocolPropertyNameEnum, string>();
         }
 
         public bool StatusWrite(Cmd1XX.BuilderCmd102Dto dto)
@@ -200,7 +195,6 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> ModulesRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> modules = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadModules);
@@ -208,7 +202,7 @@ namespace Shared
             catch (Exception ex)
             {
             }
-            return modules;
+            return new Dictionary<ProtocolPropertyNameEnum, string>();
         }
 
         public bool DownloadControlWrite(Cmd1XX.BuilderCmd107Dto dto)
@@ -226,7 +220,6 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> InterfaceVersionRead()
         {
-            Dictionary<ProtocolPropertyNameEnum, string> interfaceVersion = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(0, (byte)CommandIdEnum.ReadInterfaceInfo);
@@ -235,7 +228,7 @@ namespace Shared
             {
             }
 
-            return interfaceVersion;
+            return new Dictionary<ProtocolPropertyNameEnum, string>();
         }
 
         public bool InterfaceVersionWrite(Cmd1XX.BuilderCmd111Dto dto)
@@ -253,7 +246,6 @@ namespace Shared
 
         public Dictionary<ProtocolPropertyNameEnum, string> SensorLabelRead(byte protocolVersion)
         {
-            Dictionary<ProtocolPropertyNameEnum, string> sensorLabel = new Dictionary<ProtocolPropertyNameEnum, string>();
             try
             {
                 return ReadWithRetry(protocolVersion, (byte)CommandIdEnum.ReadSensorLabel);
@@ -261,14 +253,14 @@ namespace Shared
             catch (Exception ex)
             {
             }
-            return sensorLabel;
+            return new Dictionary<ProtocolPropertyNameEnum, string>();
         }
 
         private Dictionary<ProtocolPropertyNameEnum, string> ReadWithRetry(byte protocolVersion, byte command)
         {
             int maxRetry = 4;
             int cnt = 0;
-            Dictionary<ProtocolPropertyNameEnum, string> retVal = null;
+            Dictionary<ProtocolPropertyNameEnum, string> retVal;
             do
             {
                 retVal = Read(protocolVersion, command);
@@ -477,7 +469,7 @@ namespace Shared
                     return false;
                 }
 
-                List<byte[]> retFrames = new List<byte[]>();
+                List<byte[]> retFrames;
                 if (!ReadSerialStream(out retFrames, ref numberOfBytesToRead))
                 {
                     return false;
@@ -577,7 +569,7 @@ namespace Shared
                     return false;
                 }
 
-                List<byte[]> retFrames = new List<byte[]>();
+                List<byte[]> retFrames;
                 if (!ReadSerialStream(out retFrames, ref numberOfBytesToRead))
                 {
                     return false;
@@ -619,7 +611,7 @@ namespace Shared
             int numberOfFrames = (int)Math.Ceiling(numberOfBytesToRead / (double)NUMBER_OF_BYTES_IN_FRAME);
             numberOfBytesToRead += numberOfFrames * 6;
 
-            byte[] rxBuffer = new byte[0];
+            byte[] rxBuffer;
             if (!Receive(numberOfBytesToRead, out rxBuffer))
             {
                 return false;
@@ -629,7 +621,7 @@ namespace Shared
 
             framing.SetStream(rxBuffer);
 
-            List<byte[]> retFrames = new List<byte[]>();
+            List<byte[]> retFrames;
             if (!framing.DecodeStream(out retFrames))
             {
                 return false;

@@ -9,8 +9,7 @@ namespace XPortProtocolV2
     {
         public byte[] Encode(BuilderCmdBaseDto dto)
         {
-            var iBuilder = new Builder();
-            return iBuilder.Build(dto);
+            return new Builder().Build(dto);
 
         }
     }

@@ -124,7 +124,7 @@ namespace Controller
                     {
                         _status = payload[0];
                         var temperature = BitConverter.GetBytes((short)Numbers("Temperatures")[0]);
-                        var thermostat = BitConverter.GetBytes((short)_thermostats[0]);
+                        var thermostat = BitConverter.GetBytes(_thermostats[0]);
                         AddLogEntry(4, new[] { SystemMode(), (byte)0 }.Concat(temperature).Concat(thermostat).ToArray());
                     }
                     return true;

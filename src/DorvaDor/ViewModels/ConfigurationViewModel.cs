@@ -169,7 +169,7 @@ namespace DorvaDor.ViewModels
                 DisplayValg = DisplayValgList.Single(x => x.ItemDisplayText == values[ProtocolPropertyNameEnum.ConfigurationDisplaySelection]);
                 // sensors:
                 MeanWindspeedLimit = values[ProtocolPropertyNameEnum.ConfigurationMeanWindspeedLimit];
-                CurrentWindspeedLimit = CurrentWindspeedLimit = values[ProtocolPropertyNameEnum.ConfigurationCurrentWindspeedLimit];
+                CurrentWindspeedLimit = values[ProtocolPropertyNameEnum.ConfigurationCurrentWindspeedLimit];
                 LogInterval = values[ProtocolPropertyNameEnum.ConfigurationLogInterval];
             }
             catch (Exception)
@@ -421,38 +421,24 @@ namespace DorvaDor.ViewModels
             var displaySelection = DisplayValg.ItemDisplayText == "våbenhus"
               ? BuilderCmd105Dto.DisplaySelectionEnum.Våbenhus
               : BuilderCmd105Dto.DisplaySelectionEnum.Tårn;
-            byte heatingTime = HeatingTime.AsByte();
-            byte bufferTime = BufferTime.AsByte();
-            byte pulseLength = PulseLength.AsByte();
-            byte pulseTimeHigh = PulseTimeHigh.AsByte();
-            byte pulseTimeLow1 = PulseTimeLow1.AsByte();
-            byte pulseTimeLow2 = PulseTimeLow2.AsByte();
-            byte pulseCountPlanovn = PulseCountPlanovn.AsByte();
-            bool useExternalCalendarSwitchOnOffState = UseExternalCalendarSwitchOnOffState;
-            bool isVentilationInstalledSwitchOnOffState = IsVentilationInstalledSwitchOnOffState;
-            bool isLoggingEnabledSwitchOnOffState = IsLoggingEnabledSwitchOnOffState;
-
-            byte meanWindspeedLimit = MeanWindspeedLimit.AsByte();
-            byte currentWindspeedLimit = CurrentWindspeedLimit.AsByte();
-            byte logInterval = LogInterval.AsByte();
 
             _sharedComFunc.ConfigurationWrite(new BuilderCmd105Dto()
             {
                 Kirkenavn = KirkeNavn,
-                HeatingTime = heatingTime,
-                BufferTime = bufferTime,
-                PulseCountSize = pulseLength,
-                PulseCountHigh = pulseTimeHigh,
-                PulseCountLow1 = pulseTimeLow1,
-                PulseCountLow2 = pulseTimeLow2,
-                PulseCountPlanovn = pulseCountPlanovn,
-                UseExternalCalendar = useExternalCalendarSwitchOnOffState,
-                VentilationEnabled = isVentilationInstalledSwitchOnOffState,
+                HeatingTime = HeatingTime.AsByte(),
+                BufferTime = BufferTime.AsByte(),
+                PulseCountSize = PulseLength.AsByte(),
+                PulseCountHigh = PulseTimeHigh.AsByte(),
+                PulseCountLow1 = PulseTimeLow1.AsByte(),
+                PulseCountLow2 = PulseTimeLow2.AsByte(),
+                PulseCountPlanovn = PulseCountPlanovn.AsByte(),
+                UseExternalCalendar = UseExternalCalendarSwitchOnOffState,
+                VentilationEnabled = IsVentilationInstalledSwitchOnOffState,
                 DisplaySelection = displaySelection,
-                LogEnabled = isLoggingEnabledSwitchOnOffState,
-                MeanWindspeed1 = meanWindspeedLimit,
-                CurrentWindspeedLimit = currentWindspeedLimit,
-                LogInterval = logInterval
+                LogEnabled = IsLoggingEnabledSwitchOnOffState,
+                MeanWindspeed1 = MeanWindspeedLimit.AsByte(),
+                CurrentWindspeedLimit = CurrentWindspeedLimit.AsByte(),
+                LogInterval = LogInterval.AsByte()
             });
 
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.EditEnd));

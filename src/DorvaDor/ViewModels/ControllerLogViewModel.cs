@@ -820,8 +820,6 @@ namespace DorvaDor.ViewModels
                 return;
             }
 
-            numberOfSelectedChannels = 0;
-
             #endregion
 
             if (!await this.DownloadLog()) return;
@@ -920,12 +918,6 @@ namespace DorvaDor.ViewModels
                 var arrayByteData = new List<byte[]>();
                 this._sharedComFunc.DownloadTestLogData(ref arrayByteData);
 
-                int totalByte = 0;
-                foreach (var item in arrayByteData)
-                {
-                    totalByte += item.Length;
-                }
-
                 this.Message = "Success!";
             });
 
@@ -969,12 +961,6 @@ namespace DorvaDor.ViewModels
                 }
 
                 this.DataDownloadProgress = "";
-
-                int totalByte = 0;
-                foreach (var item in arrayByteData)
-                {
-                    totalByte += item.Length;
-                }
 
                 this.Message = "Data blev hentet.";
 

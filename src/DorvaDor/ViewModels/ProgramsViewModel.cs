@@ -64,28 +64,18 @@ namespace DorvaDor.ViewModels
             Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(AppConfig.EditStart));
 
             var dto = SelectedItem.Source;
-            var id = dto.Id;
-            var isEnabled = (dto.State != "0");
-            var year = dto.Year;
-            var month = dto.Month;
-            var day = dto.Day;
-            var startHour = dto.StartHours;
-            var startMinutes = dto.StartMinutes;
-            var stopHour = dto.StopHours;
-            var stopMinutes = dto.StopMinutes;
-            var state = dto.State;
 
             var parameters = new NavigationParameters();
-            parameters.Add("id", id);
-            parameters.Add("isEnabled", isEnabled);
-            parameters.Add("startDateYear", year);
-            parameters.Add("startDateMonth", month);
-            parameters.Add("startDateDay", day);
-            parameters.Add("startHour", startHour);
-            parameters.Add("startMinutes", startMinutes);
-            parameters.Add("stopHour", stopHour);
-            parameters.Add("stopMinutes", stopMinutes);
-            parameters.Add("state", state);
+            parameters.Add("id", dto.Id);
+            parameters.Add("isEnabled", dto.State != "0");
+            parameters.Add("startDateYear", dto.Year);
+            parameters.Add("startDateMonth", dto.Month);
+            parameters.Add("startDateDay", dto.Day);
+            parameters.Add("startHour", dto.StartHours);
+            parameters.Add("startMinutes", dto.StartMinutes);
+            parameters.Add("stopHour", dto.StopHours);
+            parameters.Add("stopMinutes", dto.StopMinutes);
+            parameters.Add("state", dto.State);
             _regionManager.RequestNavigate("ContentMenuRegion", "ProgramsItem", parameters);
         }
 

@@ -21,8 +21,8 @@ namespace XPortProtocolV2.Cmd1XX
             bytes.Add((byte)minute);
             bytes.Add((byte)hour);
             bytes.Add((byte)day);
-            bytes.Add((byte)month); // Minus 1 way....
-            bytes.Add((byte)year);
+            bytes.Add(month); // Minus 1 way....
+            bytes.Add(year);
                         
             return bytes.ToArray();
         }
